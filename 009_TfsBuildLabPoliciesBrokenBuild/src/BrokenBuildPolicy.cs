@@ -1,0 +1,207 @@
+using System;
+using System.Configuration;
+using System.Collections.Generic;
+using System.ServiceModel;
+using System.Windows.Forms;
+using Microsoft.TeamFoundation.VersionControl.Client;
+using Calrafen.BuildLab.Core;
+using Calrafen.BuildLab.Core.Model;
+
+namespace TfsBuildLab.Policies.BrokenBuild
+{
+    /// <summary>
+    /// Policies are serialized with their definition; the proxy fields are set per evaluation and
+    /// cleared afterwards, so nothing connection-related needs to survive serialization.
+    /// </summary>
+    [Serializable]
+    public class BrokenBuildPolicy : PolicyBase
+    {
+        private const string instructions =
+            "Deploy the assembly to your machine and create the following entry in the registry \n\n" +
+            	"\t Key: [HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\VisualStudio\\8.0\\TeamFoundation\\SourceControl\\Checkin Policies] \n" +
+            	"\t Name: name of assembly (without extension) \n" +
+            	"\t Value: full path to assembly";
+
+          private IBuildTypeAdministration _buildTypeAdminProxy;
+          private IBuildRepositoryManagement  _buildRepositoryProxy;
+
+        public override string Description
+        {
+            get { return "Prevent users from accidental checkins on broken builds"; }
+        }
+
+        public override string Type
+        {
+            get { return "TfsBuildLab Broken Build Policy"; }
+        }
+
+        public override string TypeDescription
+        {
+            get { return "This policy will force the user to make a consious decision when checking in on a broken build."; }
+        }
+
+        public override string InstallationInstructions  
+        {
+            get { return instructions; }
+        }
+
+        /// <summary>
+        /// No settings exist, so no edit dialog is offered.
+        /// </summary>
+        public override bool CanEdit
+        {
+            get { return false; }
+        }
+
+        #region Events & Override methods
+        /// <summary>
+        /// Explains to the user how to resolve the given policy failure.
+        /// </summary>
+        public override void Activate(PolicyFailure failure)
+        {
+            MessageBox.Show("If you really need to checkin even though the build has failed you must override this policy.", "How to fix your policy failure");
+        }
+
+        public override bool Edit(IPolicyEditArgs policyEditArgs)
+        {
+            // Nothing to configure; returning true lets the policy be added.
+            return true;
+        }
+
+        /// <summary>
+        /// Displays help to the user about how to override the policy.
+        /// </summary>
+        public override void DisplayHelp(PolicyFailure failure)
+        {
+            MessageBox.Show("This policy requires you to make an active choice when dealing with broken builds and must be overridden to perform a checkin.", "Prompt Policy Help");
+        }
+
+        /// <summary>
+        /// Evaluts whether the policy is correct and applies to the given
+        /// check-in, reporting if necessary.
+        /// </summary>
+        public override PolicyFailure[] Evaluate()
+        {
+            var policyFailures = new List<PolicyFailure>();
+
+            try
+            {
+                CreateAdminProxy();
+                // Both proxies come from this call; if it fails it shows its own message box and
+                // returns false, the field stays null, and this call throws into the catch below,
+                // giving a single failure.
+                var buildTypes = _buildTypeAdminProxy.ListBuildTypes(string.Empty);
+
+                foreach (var pendingChange in PendingCheckin.PendingChanges.CheckedPendingChanges)
+                {
+                    foreach (var buildType in buildTypes)
+                    {
+                        foreach (var mappedPath in buildType.WorkspaceMapping.MappedPaths)
+                        {
+                            // Substring match, not prefix: a server path containing the mapped
+                            // path anywhere counts as covered by that build type.
+                            if (pendingChange.ServerItem.Contains(mappedPath))
+                            { 
+                                // Queried once per matching mapped path, so one change covered by
+                                // several mappings of the same build type produces one failure per
+                                // match.
+                                var build = _buildRepositoryProxy.GetLatestBuild(buildType.TeamProjectName, buildType.Name, string.Empty);
+                                if (build.Status == TeamBuildStatus.Failed)
+                                    policyFailures.Add(CreatePolicyFailure(buildType, build, pendingChange));
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception exc)
+            {
+                // Any error, including an unreachable service or missing setting, becomes one
+                // failure, so the check-in still needs an override rather than passing silently.
+                return new PolicyFailure[] { new PolicyFailure("An exception occured ... " + exc.Message, this) };
+            }
+            finally
+            {
+                // Runs on every path, including after the catch returns, so the channels opened
+                // for this evaluation never outlive it.
+                CloseAdminProxy();
+            }
+            
+            return policyFailures.ToArray() ;
+        }
+
+        #endregion
+
+
+        PolicyFailure CreatePolicyFailure(BuildType buildType, TeamBuild build, PendingChange change)
+        {
+            return new PolicyFailure(string.Format("{0} is included in a broken build [{1}]. Please fix the build or notify the party resposible for the build break.", change.ServerItem, build.BuildNumber), this);
+        }
+
+        private bool CreateAdminProxy()
+        {
+            string TFSBuildLabServerName = "";
+            string baseUri = "";
+
+            try
+            {
+                // No transport security, and every reader quota raised to the maximum so large
+                // build type lists are not rejected.
+                var transportSchema = new NetTcpBinding(SecurityMode.None);
+                transportSchema.ReaderQuotas.MaxArrayLength = int.MaxValue; ;
+                transportSchema.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
+                transportSchema.ReaderQuotas.MaxDepth = int.MaxValue;
+                transportSchema.ReaderQuotas.MaxStringContentLength = int.MaxValue;
+                transportSchema.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
+                transportSchema.MaxReceivedMessageSize = 2147483647;
+                transportSchema.MaxBufferSize = int.MaxValue;
+                // Reliable sessions are off; each call is sent without session setup.
+                transportSchema.ReliableSession.Enabled = false;
+
+                // Settings are read from the config file beside this assembly, not from the host
+                // process, so the file must be deployed next to it.
+                var config = ConfigurationManager.OpenExeConfiguration(typeof(BrokenBuildPolicy).Assembly.Location);
+                // A missing "TFSBuildLab" entry yields a null setting and throws here; the message
+                // then shows an empty server name.
+                TFSBuildLabServerName = config.AppSettings.Settings["TFSBuildLab"].Value;
+
+                baseUri = string.Format("net.tcp://{0}/", TFSBuildLabServerName);
+
+                var channelBuildRepository = new ChannelFactory<IBuildRepositoryManagement>(transportSchema, baseUri);
+                _buildRepositoryProxy = channelBuildRepository.CreateChannel();
+
+                var channelBuildType = new ChannelFactory<IBuildTypeAdministration>(transportSchema, baseUri);
+                _buildTypeAdminProxy = channelBuildType.CreateChannel();
+
+                
+                return true;
+            }
+            catch (Exception exc)
+            {
+                MessageBox.Show(string.Format("Failed to connect to TFSBuildLab service on server '{0}'. Reason: {1}", TFSBuildLabServerName, exc.Message), "Connection failed", MessageBoxButtons.OK);
+                return false;
+            }
+        }
+
+        private void CloseAdminProxy()
+        {
+            if (_buildRepositoryProxy != null)
+            {
+                // Only opened channels are closed; a channel in any other state is just dropped,
+                // and the field is cleared either way so the next call starts fresh.
+                if (((ICommunicationObject)_buildRepositoryProxy).State == CommunicationState.Opened)
+                    ((ICommunicationObject)_buildRepositoryProxy).Close();
+
+                _buildRepositoryProxy = null;
+            }
+
+            if (_buildTypeAdminProxy != null)
+            {
+                if (((ICommunicationObject)_buildTypeAdminProxy).State == CommunicationState.Opened)
+                    ((ICommunicationObject)_buildTypeAdminProxy).Close();
+
+                _buildTypeAdminProxy = null;
+            }
+        }
+
+    }
+}

@@ -60,9 +60,9 @@ namespace Calrafen.BuildLab.AdminClient
             using (new WaitCursor(this))
             {
                 // trigger type
-                Type.Items.Add(TriggerType.ServerCheckinTrigger);
-                Type.Items.Add(TriggerType.ClientCheckinTrigger);
-                Type.Items.Add(TriggerType.ScheaduledTrigger);
+                Type.Items.Add(TriggerType.CheckinInclude);
+                Type.Items.Add(TriggerType.CheckinExclude);
+                Type.Items.Add(TriggerType.Schedule);
                 // This raises Type_SelectedIndexChanged, which lays out the form before the grids
                 // are set up. The groups are hidden next, so the form opens in simple mode.
                 Type.SelectedIndex = 0;
@@ -119,7 +119,7 @@ namespace Calrafen.BuildLab.AdminClient
                 {
                     Type.Enabled = false;
                     // Set before the Populate calls, which fill nothing unless Type.Text names
-                    // ServerCheckinTrigger.
+                    // CheckinInclude.
                     Type.Text = _trigger.Type.ToString();
                     Data.Text = _trigger.Data;
                     PopulateOverriddenParameters();
@@ -133,7 +133,7 @@ namespace Calrafen.BuildLab.AdminClient
         {
             using (new WaitCursor(this))
             {
-                // For any type but ServerCheckinTrigger both collections come back empty, so
+                // For any type but CheckinInclude both collections come back empty, so
                 // saving clears the servers and overrides.
                 Dictionary<string, string> newOverriddenParameters = ExtractOverriddenParameters();
                 List<string> newBuildServers = ExtractBuildServers();
@@ -179,14 +179,14 @@ namespace Calrafen.BuildLab.AdminClient
         {            
             // Server checkin triggers keep the current group visibility. Every other type hides
             // both groups and the mode toggle.
-            if (Type.Text == TriggerType.ServerCheckinTrigger.ToString())
+            if (Type.Text == TriggerType.CheckinInclude.ToString())
             {
                 ToggleMode.Visible = true;
                 ScheaduleOverview.Visible = false;
             }
             else
             {
-                if (Type.Text == TriggerType.ScheaduledTrigger.ToString())
+                if (Type.Text == TriggerType.Schedule.ToString())
                 {
                     ScheaduleOverview.Visible = true;
                 }
@@ -248,7 +248,7 @@ namespace Calrafen.BuildLab.AdminClient
      
         private void PopulateBuildServers() 
         {
-            if (_trigger != null && Type.Text == TriggerType.ServerCheckinTrigger.ToString())
+            if (_trigger != null && Type.Text == TriggerType.CheckinInclude.ToString())
             {
                 foreach (string server in _trigger.Servers)
                 {
@@ -264,7 +264,7 @@ namespace Calrafen.BuildLab.AdminClient
 
         private void PopulateOverriddenParameters() 
         {
-            if (_trigger != null && Type.Text == TriggerType.ServerCheckinTrigger.ToString())
+            if (_trigger != null && Type.Text == TriggerType.CheckinInclude.ToString())
             {
                 foreach (DataGridViewRow row in TriggerParameters.Rows)
                 {
@@ -282,7 +282,7 @@ namespace Calrafen.BuildLab.AdminClient
         private List<string> ExtractBuildServers()
         {
             List<string> result = new List<string>();
-            if (Type.Text == TriggerType.ServerCheckinTrigger.ToString())
+            if (Type.Text == TriggerType.CheckinInclude.ToString())
             {
                 foreach (DataGridViewRow row in BuildServers.Rows)
                 {
@@ -302,7 +302,7 @@ namespace Calrafen.BuildLab.AdminClient
         {
             Dictionary<string, string> result = new Dictionary<string, string>();
           
-            if (Type.Text == TriggerType.ServerCheckinTrigger.ToString())
+            if (Type.Text == TriggerType.CheckinInclude.ToString())
             {
                 foreach (DataGridViewRow row in TriggerParameters.Rows)
                 {
@@ -328,7 +328,7 @@ namespace Calrafen.BuildLab.AdminClient
             {
                 foreach (Trigger trigger in buildType.Triggers.Values)
                 {
-                    if (trigger.Type == TriggerType.ScheaduledTrigger)
+                    if (trigger.Type == TriggerType.Schedule)
                     {
                         str += trigger.Data+" running build type "+buildType.Name;
                     }

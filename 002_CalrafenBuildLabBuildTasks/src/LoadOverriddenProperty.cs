@@ -89,7 +89,7 @@ namespace Calrafen.BuildLab.BuildTasks
             {
                 // No transport security and all size quotas at their maximum, so large parameter
                 // sets are not rejected by default limits.
-                NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+                NetTcpBinding binding = new NetTcpBinding(SecurityMode.None, false);
                 binding.ReaderQuotas.MaxArrayLength = Int32.MaxValue;
                 binding.ReaderQuotas.MaxBytesPerRead = Int32.MaxValue;
                 binding.ReaderQuotas.MaxDepth = Int32.MaxValue;
@@ -97,7 +97,6 @@ namespace Calrafen.BuildLab.BuildTasks
                 binding.MaxReceivedMessageSize = Int32.MaxValue;
                 binding.ReaderQuotas.MaxBytesPerRead = Int32.MaxValue;
                 binding.MaxBufferSize = Int32.MaxValue;
-                binding.ReliableSession.Enabled = false;
 
                 // The host name comes from the "TFSBuildLab" appSetting in this assembly's own
                 // .config file, not the MSBuild host's config.

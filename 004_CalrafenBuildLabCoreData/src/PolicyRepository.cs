@@ -54,22 +54,73 @@ namespace Calrafen.BuildLab.Core.Data
         }
 
         /// <summary>
-        /// Insert, Update and Delete always throw, so callers can only read through this
-        /// repository.
+        /// Adds a row to RestrictedPaths; the database gives it its id.
         /// </summary>
         void IRestrictionPaths.Insert(CheckinRestriction cr)
         {
-            throw new Exception("The method or operation is not implemented.");
+            using (SqlConnection conn = new SqlConnection(Common.GetConnectionString()))
+            {
+                conn.Open();
+                using (SqlCommand cmd = new SqlCommand("dbo.RestrictedPaths_Insert", conn))
+                {
+                    AddRestrictionParameters(cmd, cr);
+                    cmd.CommandType = CommandType.StoredProcedure;
+                    cmd.ExecuteNonQuery();
+                }
+            }
         }
 
+        /// <summary>
+        /// Overwrites the row whose id is cr.Identity.
+        /// </summary>
         void IRestrictionPaths.Update(CheckinRestriction cr)
         {
-            throw new Exception("The method or operation is not implemented.");
+            using (SqlConnection conn = new SqlConnection(Common.GetConnectionString()))
+            {
+                conn.Open();
+                using (SqlCommand cmd = new SqlCommand("dbo.RestrictedPaths_Update", conn))
+                {
+                    cmd.Parameters.Add("@ID", SqlDbType.Int);
+                    cmd.Parameters["@ID"].Value = cr.Identity;
+                    AddRestrictionParameters(cmd, cr);
+                    cmd.CommandType = CommandType.StoredProcedure;
+                    cmd.ExecuteNonQuery();
+                }
+            }
         }
 
         void IRestrictionPaths.Delete(int id)
         {
-            throw new Exception("The method or operation is not implemented.");
+            using (SqlConnection conn = new SqlConnection(Common.GetConnectionString()))
+            {
+                conn.Open();
+                using (SqlCommand cmd = new SqlCommand("dbo.RestrictedPaths_Delete", conn))
+                {
+                    cmd.Parameters.Add("@ID", SqlDbType.Int);
+                    cmd.Parameters["@ID"].Value = id;
+                    cmd.CommandType = CommandType.StoredProcedure;
+                    cmd.ExecuteNonQuery();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The row's values in the column order GetAll reads: path, name, type, comment,
+        /// break on first violation.
+        /// </summary>
+        private static void AddRestrictionParameters(SqlCommand cmd, CheckinRestriction cr)
+        {
+            cmd.Parameters.Add("@Path", SqlDbType.NVarChar, 260);
+            cmd.Parameters.Add("@Name", SqlDbType.NVarChar, 128);
+            cmd.Parameters.Add("@Type", SqlDbType.NVarChar, 128);
+            cmd.Parameters.Add("@Comment", SqlDbType.NText);
+            cmd.Parameters.Add("@BreakOnFirstViolation", SqlDbType.Bit);
+
+            cmd.Parameters["@Path"].Value = cr.Path;
+            cmd.Parameters["@Name"].Value = cr.Name;
+            cmd.Parameters["@Type"].Value = cr.Type;
+            cmd.Parameters["@Comment"].Value = cr.Comment;
+            cmd.Parameters["@BreakOnFirstViolation"].Value = cr.BreakOnFirstViolation;
         }
 
         #endregion

@@ -106,7 +106,7 @@ namespace TfsBuildLab.Policies.BrokenBuild
                                 // several mappings of the same build type produces one failure per
                                 // match.
                                 var build = _buildRepositoryProxy.GetLatestBuild(buildType.TeamProjectName, buildType.Name, string.Empty);
-                                if (build.Status == TeamBuildStatus.Failed)
+                                if (build.Status == BuildStatus.Failed)
                                     policyFailures.Add(CreatePolicyFailure(buildType, build, pendingChange));
                             }
                         }
@@ -146,7 +146,7 @@ namespace TfsBuildLab.Policies.BrokenBuild
             {
                 // No transport security, and every reader quota raised to the maximum so large
                 // build type lists are not rejected.
-                var transportSchema = new NetTcpBinding(SecurityMode.None);
+                var transportSchema = new NetTcpBinding(SecurityMode.None, false);
                 transportSchema.ReaderQuotas.MaxArrayLength = int.MaxValue; ;
                 transportSchema.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
                 transportSchema.ReaderQuotas.MaxDepth = int.MaxValue;
@@ -154,8 +154,6 @@ namespace TfsBuildLab.Policies.BrokenBuild
                 transportSchema.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
                 transportSchema.MaxReceivedMessageSize = 2147483647;
                 transportSchema.MaxBufferSize = int.MaxValue;
-                // Reliable sessions are off; each call is sent without session setup.
-                transportSchema.ReliableSession.Enabled = false;
 
                 // Settings are read from the config file beside this assembly, not from the host
                 // process, so the file must be deployed next to it.

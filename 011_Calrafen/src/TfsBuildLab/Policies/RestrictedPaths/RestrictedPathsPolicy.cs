@@ -127,7 +127,7 @@ namespace TfsBuildLab.Policies.RestrictedPaths
 
             try
             {
-                NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+                NetTcpBinding binding = new NetTcpBinding(SecurityMode.None, false);
 
                 // All reader quotas and message sizes are raised to Int32.MaxValue so that a long
                 // restriction list is not rejected by the default WCF limits.
@@ -138,7 +138,6 @@ namespace TfsBuildLab.Policies.RestrictedPaths
                 binding.ReaderQuotas.MaxBytesPerRead = Int32.MaxValue;
                 binding.MaxReceivedMessageSize = 2147483647;
                 binding.MaxBufferSize = Int32.MaxValue;
-                binding.ReliableSession.Enabled = false;
 
                 // The server address is read from the appSettings key "TFSBuildLab" in the config
                 // file next to this assembly, not from the host process's config, and is expected

@@ -1,0 +1,11 @@
+// Part of the stand-in for Team Foundation Server 2005 (its client assemblies and the server
+// behind them), kept in stubs/.
+namespace Microsoft.TeamFoundation.Build.Proxy
+{
+    public enum BuildStepStatus
+    {
+        Unknown,
+        Succeeded,
+        Failed
+    }
+}

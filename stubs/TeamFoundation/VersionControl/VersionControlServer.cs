@@ -1,0 +1,85 @@
+// Part of the stand-in for Team Foundation Server 2005 (its client assemblies and the server
+// behind them), kept in stubs/.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace Microsoft.TeamFoundation.VersionControl.Client
+{
+    /// <summary>
+    /// Version control over &lt;root&gt;/vc/, which is the server path "$/".
+    /// </summary>
+    public class VersionControlServer
+    {
+        private string _root;
+
+        internal VersionControlServer(string root)
+        {
+            _root = root;
+        }
+
+        /// <summary>
+        /// The item at path (file or folder) with, for OneLevel, its direct children or, for
+        /// Full, all its descendants; sorted by ServerItem. A path that does not exist gives no
+        /// items.
+        /// </summary>
+        public ItemSet GetItems(string path, RecursionType recursion)
+        {
+            string serverItem = ServerFolder.Normalize(path);
+            string localPath = ServerFolder.ToLocalPath(_root, path);
+            List<Item> items = new List<Item>();
+
+            if (File.Exists(localPath))
+            {
+                items.Add(NewItem(serverItem, ItemType.File));
+            }
+            else if (Directory.Exists(localPath))
+            {
+                items.Add(NewItem(serverItem, ItemType.Folder));
+                if (recursion != RecursionType.None)
+                    AddChildren(items, serverItem, localPath, recursion == RecursionType.Full);
+            }
+
+            items.Sort(delegate(Item a, Item b) { return string.CompareOrdinal(a.ServerItem, b.ServerItem); });
+            return new ItemSet(items.ToArray());
+        }
+
+        /// <summary>
+        /// Copies the file at the server path to localFileName (replacing it, creating its folder
+        /// when missing). Throws FileNotFoundException when there is no such file.
+        /// </summary>
+        public void DownloadFile(string serverPath, string localFileName)
+        {
+            string localPath = ServerFolder.ToLocalPath(_root, serverPath);
+            if (!File.Exists(localPath))
+                throw new FileNotFoundException("There is no file " + serverPath + " in version control.", localPath);
+
+            string folder = Path.GetDirectoryName(Path.GetFullPath(localFileName));
+            if (!string.IsNullOrEmpty(folder))
+                Directory.CreateDirectory(folder);
+            File.Copy(localPath, localFileName, true);
+        }
+
+        private static void AddChildren(List<Item> items, string serverFolder, string localFolder, bool full)
+        {
+            string prefix = serverFolder.EndsWith("/", StringComparison.Ordinal) ? serverFolder : serverFolder + "/";
+            foreach (string directory in Directory.GetDirectories(localFolder))
+            {
+                string serverItem = prefix + Path.GetFileName(directory);
+                items.Add(NewItem(serverItem, ItemType.Folder));
+                if (full)
+                    AddChildren(items, serverItem, directory, true);
+            }
+            foreach (string file in Directory.GetFiles(localFolder))
+                items.Add(NewItem(prefix + Path.GetFileName(file), ItemType.File));
+        }
+
+        private static Item NewItem(string serverItem, ItemType itemType)
+        {
+            Item item = new Item();
+            item.ServerItem = serverItem;
+            item.ItemType = itemType;
+            return item;
+        }
+    }
+}

@@ -1,0 +1,95 @@
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows.Forms;
+using Calrafen.BuildLab.AdminClient;
+using Calrafen.BuildLab.Policies.RestrictedPaths;
+using Microsoft.TeamFoundation.VersionControl.Client;
+using Xunit;
+
+namespace Calrafen.BuildLab.Tests
+{
+    internal class PendingCheckin : IPendingCheckin, IPendingCheckinPendingChanges, IPolicyEditArgs
+    {
+        readonly PendingChange[] _changes;
+        readonly bool _isNew;
+
+        public PendingCheckin(bool isNew, params string[] serverItems)
+        {
+            _isNew = isNew;
+            _changes = System.Array.ConvertAll(serverItems, item => new PendingChange(item));
+        }
+
+        public IPendingCheckinPendingChanges PendingChanges { get { return this; } }
+        public PendingChange[] CheckedPendingChanges { get { return _changes; } }
+        public bool IsNew { get { return _isNew; } }
+
+        public static string[] Evaluate(IPolicyEvaluation policy, params string[] serverItems)
+        {
+            policy.Initialize(new PendingCheckin(false, serverItems));
+            return System.Array.ConvertAll(policy.Evaluate(), failure => failure.Message);
+        }
+    }
+
+    public class RestrictedPathsPolicyTests
+    {
+        [Fact]
+        public void EditTakesTheRowsOfTheDialogAndEvaluateFailsMatchingChanges()
+        {
+            RestrictedPathsPolicy policy = new RestrictedPathsPolicy();
+            Assert.True(policy.Edit(new PendingCheckin(true)));
+
+            Ui.WhenShown<RestrictedPathsForm>(form =>
+            {
+                DataGridView grid = Ui.Find<DataGridView>(form, "PathsGridView");
+                grid.Rows.Add("/Main/", "Main", "release freeze", false);
+                grid.Rows.Add("\\.sql$", "Database", "ask the DBA", false);
+                grid.Rows.Add("/Locked/", "Locked", "frozen", true);
+                Ui.Click(form, "OK");
+            });
+            Assert.True(policy.Edit(new PendingCheckin(false)));
+
+            Assert.Equal(new[]
+            {
+                "$/Proj/Main/a.cs is included in the restricted path [Main]. The reason for the restriction is due to: release freeze.",
+                "$/Proj/Main/b.sql is included in the restricted path [Main]. The reason for the restriction is due to: release freeze.",
+                "$/Proj/Main/b.sql is included in the restricted path [Database]. The reason for the restriction is due to: ask the DBA."
+            }, PendingCheckin.Evaluate(policy, "$/Proj/Main/a.cs", "$/Proj/Dev/a.cs", "$/Proj/Main/b.sql"));
+            Assert.Equal(new[] { "$/Proj/Locked/c.cs is included in the restricted path [Locked]. The reason for the restriction is due to: frozen." },
+                PendingCheckin.Evaluate(policy, "$/Proj/Main/a.cs", "$/Proj/Locked/c.cs"));
+
+            Ui.WhenShown<RestrictedPathsForm>(form =>
+            {
+                Ui.Find<DataGridView>(form, "PathsGridView").Rows.Clear();
+                Ui.Click(form, "Cancel");
+            });
+            Assert.False(policy.Edit(new PendingCheckin(false)));
+            Assert.Single(PendingCheckin.Evaluate(policy, "$/Proj/Main/a.cs"));
+        }
+    }
+
+    public class ProgressFormTests
+    {
+        [Fact]
+        public void RunsTheFunctionForEachBuildUntilAborted()
+        {
+            List<string> processed = new List<string>();
+            new ProgressForm("Deleting", new List<string> { "uri1", "uri2", "uri3" }, uri => { processed.Add(uri); return uri; }).ShowDialog();
+            Assert.Equal(new[] { "uri1", "uri2", "uri3" }, processed);
+
+            processed.Clear();
+            ManualResetEvent aborted = new ManualResetEvent(false);
+            Ui.WhenShown<ProgressForm>(form =>
+            {
+                Ui.Click(form, "Abort");
+                aborted.Set();
+            });
+            new ProgressForm("Deleting", new List<string> { "uri1", "uri2", "uri3" }, uri =>
+            {
+                processed.Add(uri);
+                aborted.WaitOne();
+                return uri;
+            }).ShowDialog();
+            Assert.Equal(new[] { "uri1" }, processed);
+        }
+    }
+}

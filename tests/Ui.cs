@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Windows.Forms;
 
 // Windows Forms under Mono wants its dialogs one at a time
@@ -12,7 +13,7 @@ namespace Calrafen.BuildLab.Tests
     /// </summary>
     internal static class Ui
     {
-        public static void WhenShown<T>(Action<T> action) where T : Form
+        public static void WhenShown<T>(Action<T> action, string typeName = null) where T : Form
         {
             Timer timer = new Timer();
             timer.Interval = 50;
@@ -20,7 +21,7 @@ namespace Calrafen.BuildLab.Tests
             {
                 foreach (Form form in Application.OpenForms)
                 {
-                    if (form is T && form.Visible)
+                    if (form is T && form.Visible && (typeName == null || form.GetType().Name == typeName))
                     {
                         timer.Stop();
                         timer.Dispose();
@@ -30,6 +31,18 @@ namespace Calrafen.BuildLab.Tests
                 }
             };
             timer.Start();
+        }
+
+        /// <summary>
+        /// Reads and closes the message box Mono's MessageBox.Show opens next.
+        /// </summary>
+        public static void WhenMessageShown(Action<string> read)
+        {
+            WhenShown<Form>(box =>
+            {
+                read((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                box.Close();
+            }, "MessageBoxForm");
         }
 
         public static TControl Find<TControl>(Control parent, string name) where TControl : Control

@@ -166,9 +166,13 @@ namespace TfsBuildLab.Policies.BrokenBuild
 
                 var channelBuildRepository = new ChannelFactory<IBuildRepositoryManagement>(transportSchema, baseUri);
                 _buildRepositoryProxy = channelBuildRepository.CreateChannel();
+                // Opened at once: Mono's service side accepts one session at a time and waits for
+                // each to open, so a channel left unopened would hold up the one used first.
+                ((ICommunicationObject)_buildRepositoryProxy).Open();
 
                 var channelBuildType = new ChannelFactory<IBuildTypeAdministration>(transportSchema, baseUri);
                 _buildTypeAdminProxy = channelBuildType.CreateChannel();
+                ((ICommunicationObject)_buildTypeAdminProxy).Open();
 
                 
                 return true;

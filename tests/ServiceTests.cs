@@ -27,7 +27,10 @@ namespace Calrafen.BuildLab.Tests
             Assert.Empty(PendingCheckin.Evaluate(policy, "$/Proj/src/a.cs"));
 
             Manager.Stop();
+            string message = null;
+            Ui.WhenMessageShown(text => message = text);
             Assert.StartsWith("An exception occured ... ", Assert.Single(PendingCheckin.Evaluate(policy, "$/Proj/src/a.cs")));
+            Assert.StartsWith("Failed to connect to TFSBuildLab service on server 'localhost:9100'.", message);
         }
     }
 

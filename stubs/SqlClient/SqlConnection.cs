@@ -28,6 +28,9 @@ namespace System.Data.SqlClient
 				pg.Port = int.Parse(server[1].Trim());
 			}
 			pg.Database = Database(Value(given, "Initial Catalog", "master"));
+			// The program uses no System.Transactions; Mono's WCF leaves a completed ambient scope on
+			// its threads, and a connection enlisted in it would never commit.
+			pg.Enlist = false;
 
 			string integrated = Value(given, "Integrated Security", "false").Trim().ToLowerInvariant();
 			if (integrated == "sspi" || integrated == "true" || integrated == "yes")

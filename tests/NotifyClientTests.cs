@@ -88,7 +88,7 @@ namespace Calrafen.BuildLab.Tests
                 "<Url>http://tfs/Build/7</Url></BuildCompletionEvent>";
             Post(completionXml);
             WaitFor(() => messages.Count == 2);
-            ((ICommunicationObject)subscription).Close();
+            ((ICommunicationObject)subscription).Abort();
 
             Assert.Equal(2, messages.Count);
             Assert.StartsWith("alice just checkedin changeset number 12 in team project Proj", messages[0]);

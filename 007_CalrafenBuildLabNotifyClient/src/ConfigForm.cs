@@ -52,6 +52,9 @@ namespace Calrafen.BuildLab.NotifyClient
       // Clearing the source first makes the grid rebind, since reassigning the same list instance
       // would not show added or removed items.
       NotificationGridView.DataSource = null;
+      // The list's currency manager outlives the rebinding; Refresh brings its position back
+      // within the list after a removal (Mono's grid fails on a position past the last row).
+      ((CurrencyManager)NotificationGridView.BindingContext[Program.RegisteredNotifications]).Refresh();
       NotificationGridView.DataSource = Program.RegisteredNotifications;
       NotificationGridView.ResumeLayout();
     }

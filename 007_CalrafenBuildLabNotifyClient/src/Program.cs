@@ -67,12 +67,13 @@ namespace Calrafen.BuildLab.NotifyClient
         try
         {
           subscription.Unsubscribe();
-          ((ICommunicationObject)subscription).Close();
         }
         catch (Exception)
         {
-          ((ICommunicationObject)subscription).Abort();
+          // The service is gone already
         }
+        // Aborted rather than closed: closing a duplex channel waits a minute on Mono
+        ((ICommunicationObject)subscription).Abort();
       }
       _icon.Visible = false;
       _icon.Dispose();

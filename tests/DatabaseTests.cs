@@ -124,17 +124,6 @@ namespace Calrafen.BuildLab.Tests
 		}
 
 		[Fact]
-		public void GetTeamProjectReadsBackPoliciesAndTriggers()
-		{
-			AddNightly(_project);
-			TeamProject project = _repository.GetTeamProject(_project);
-			Assert.Equal(new[] { "CI", "Nightly" }, project.BuildTypes.Keys.OrderBy(k => k).ToArray());
-			Assert.Equal("Failed,Rejected,Builds,3 CheckinInclude,$/TP/src,b1;b2,Config=Debug;X=1", Describe(project.BuildTypes["Nightly"]));
-			Assert.Equal("Schedule,02:30,,", Describe(project.BuildTypes["CI"]));
-			Assert.Empty(_repository.GetTeamProject(_project + " none").BuildTypes);
-		}
-
-		[Fact]
 		public void CopyBuildTypeReplacesTheTargetsConfiguration()
 		{
 			AddNightly(_project);
@@ -146,10 +135,16 @@ namespace Calrafen.BuildLab.Tests
 		}
 
 		[Fact]
-		public void UpdatesAndDeletesPoliciesAndTriggers()
+		public void ReadsBackUpdatesAndDeletesPoliciesAndTriggers()
 		{
 			AddNightly(_project);
-			BuildType nightly = _repository.GetTeamProject(_project).BuildTypes["Nightly"];
+			TeamProject project = _repository.GetTeamProject(_project);
+			Assert.Equal(new[] { "CI", "Nightly" }, project.BuildTypes.Keys.OrderBy(k => k).ToArray());
+			Assert.Equal("Failed,Rejected,Builds,3 CheckinInclude,$/TP/src,b1;b2,Config=Debug;X=1", Describe(project.BuildTypes["Nightly"]));
+			Assert.Equal("Schedule,02:30,,", Describe(project.BuildTypes["CI"]));
+			Assert.Empty(_repository.GetTeamProject(_project + " none").BuildTypes);
+
+			BuildType nightly = project.BuildTypes["Nightly"];
 			RetentionPolicy policy = nightly.RetentionPolicies.Values.Single();
 			policy.BuildStatus = BuildStatus.Succeeded;
 			policy.BuildQuality = BuildQuality.Released;
@@ -190,35 +185,10 @@ namespace Calrafen.BuildLab.Tests
 			string[] all = list("", "", now.AddDays(-1));
 			Assert.Equal(3, all.Length);
 			Assert.Equal("Checkin,True,A,alice,,", all[0]);
-			Assert.StartsWith("BuildCompletion,True,A,", all[1]);
-			Assert.EndsWith(",vstfs:///Build/1,broken", all[1]);
-			Assert.DoesNotContain(",A,,", all[1]);
+			Assert.Equal("BuildCompletion,True,A," + System.Security.Principal.WindowsIdentity.GetCurrent().Name + ",vstfs:///Build/1,broken", all[1]);
 			Assert.Equal(new[] { "Delete,True,B,carol,vstfs:///Build/2," }, list("B", "", now.AddDays(-1)));
 			Assert.Equal(new[] { all[0] }, list("", "Checkin", now.AddDays(-1)));
 			Assert.Empty(list("", "", now.AddDays(-3)));
-		}
-	}
-
-	[Collection("Database")]
-	public class DatabaseRestrictionTests
-	{
-		[Fact]
-		public void RestrictionsGetAllInsertUpdateDelete()
-		{
-			IRestrictionPaths paths = new PolicyRepository();
-			string path = "$/TP/" + Guid.NewGuid().ToString("N");
-			Func<CheckinRestriction, string> describe = r => string.Join(",", r.Name, r.Type, r.Comment, r.BreakOnFirstViolation);
-
-			paths.Insert(new CheckinRestriction(path, "Secret", "Deny", "no check-ins", true));
-			CheckinRestriction stored = paths.GetAll().Single(r => r.Path == path);
-			Assert.Equal("Secret,Deny,no check-ins,True", describe(stored));
-			Assert.True(stored.Identity > 0);
-
-			paths.Update(new CheckinRestriction(stored.Identity, path + "/x", "Open", "Warn", "", false));
-			Assert.Equal("Open,Warn,,False", describe(paths.GetAll().Single(r => r.Identity == stored.Identity && r.Path == path + "/x")));
-
-			paths.Delete(stored.Identity);
-			Assert.DoesNotContain(paths.GetAll(), r => r.Identity == stored.Identity);
 		}
 	}
 }

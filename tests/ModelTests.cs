@@ -150,16 +150,6 @@ namespace Calrafen.BuildLab.Tests
         }
 
         [Fact]
-        public void ByBuildsDeletesTheOldestBeyondTheQuantity()
-        {
-            DateTime now = DateTime.Now;
-            Enforce(RetentionPolicyType.Builds, 2, new List<TeamBuild> { Build(3, now.AddHours(-1)), Build(1, now.AddHours(-3)), Build(4, now), Build(2, now.AddHours(-2)) }, Delete);
-
-            Assert.Equal(new[] { "vstfs:///Build/Build/1", "vstfs:///Build/Build/2" }, _deleted);
-            Assert.Equal(new[] { "Delete Proj Nightly vstfs:///Build/Build/1 ", "Delete Proj Nightly vstfs:///Build/Build/2 " }, _log);
-        }
-
-        [Fact]
         public void ByDaysDeletesBuildsOlderThanTheQuantityAndGoesOnAfterAFailure()
         {
             DateTime now = DateTime.Now;

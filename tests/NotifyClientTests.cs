@@ -32,14 +32,14 @@ namespace Calrafen.BuildLab.Tests
             List<string> added = null, afterDelete = null;
             bool enabledBeforeClick = true, enabledAfterClick = false;
 
-            Ui.WhenShown<AddNotification>(dialog =>
+            using (Ui.WhenShown<AddNotification>(dialog =>
             {
                 Ui.Find<ComboBox>(dialog, "Project").SelectedItem = "Other";
                 Ui.Find<ComboBox>(dialog, "Type").SelectedItem = NotificationType.Checkin;
                 Ui.Find<TextBox>(dialog, "Data").Text = @"\.cs$";
                 Ui.Click(dialog, "OK");
-            });
-            Ui.WhenShown<ConfigForm>(form =>
+            }))
+            using (Ui.WhenShown<ConfigForm>(form =>
             {
                 DataGridView grid = Ui.Find<DataGridView>(form, "NotificationGridView");
                 Button delete = Ui.Find<Button>(form, "DeleteNotification");
@@ -52,8 +52,8 @@ namespace Calrafen.BuildLab.Tests
                 delete.PerformClick();
                 afterDelete = grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["ID"].Value).ToList();
                 form.Close();
-            });
-            new ConfigForm(new List<TeamProject> { new TeamProject("Proj"), new TeamProject("Other") }).ShowDialog();
+            }))
+                new ConfigForm(new List<TeamProject> { new TeamProject("Proj"), new TeamProject("Other") }).ShowDialog();
 
             Assert.Equal(new[] { "Proj Build Nightly", @"Other Checkin \.cs$" }, added);
             Assert.False(enabledBeforeClick);
@@ -80,8 +80,7 @@ namespace Calrafen.BuildLab.Tests
             listener.NotificationReceived += message => { lock (messages) messages.Add(message); };
             ISubscriptionService subscription = listener.Subscribe();
 
-            string checkinXml = PipelineTests.Checkin("$/Proj/doc/readme.txt", "$/Proj/src/a.cs");
-            Post(checkinXml);
+            Post(PipelineTests.Checkin("$/Proj/doc/readme.txt", "$/Proj/src/a.cs"));
             WaitFor(() => messages.Count == 1);
             string completionXml = "<BuildCompletionEvent><TeamProject>Proj</TeamProject><Title>Nightly_7 completed</Title><Type>Nightly</Type>" +
                 "<BuildMachine>build01</BuildMachine><Configuration>Debug</Configuration><CompletionStatus>Successfully Completed</CompletionStatus>" +
@@ -91,8 +90,7 @@ namespace Calrafen.BuildLab.Tests
             ((ICommunicationObject)subscription).Abort();
 
             Assert.Equal(2, messages.Count);
-            Assert.StartsWith("alice just checkedin changeset number 12 in team project Proj", messages[0]);
-            Assert.Equal(checkin.ExtractAndFormatNotification(EventType.Checkin, checkinXml), messages[0]);
+            Assert.Equal("alice just checkedin changeset number 12 in team project Proj\n\nComment: \n   fix\n\nContaining ( 1 items ): \n   $/Proj/src/a.cs", messages[0]);
             Assert.Equal("build01 finnished building Debug for team project Proj with the completion status of [ Successfully Completed ] the uri for the build is: \n   http://tfs/Build/7",
                 messages[1]);
         }

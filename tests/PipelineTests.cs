@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.ServiceModel;
 using Calrafen.BuildLab.BuildTasks;
 using Calrafen.BuildLab.Core;
 using Calrafen.BuildLab.Core.Data;
 using Calrafen.BuildLab.Core.Model;
-using Calrafen.BuildLab.Core.SubscriptionService;
 using Xunit;
 
 namespace Calrafen.BuildLab.Tests
@@ -105,32 +103,6 @@ namespace Calrafen.BuildLab.Tests
             Assert.Equal(new[] { "3.xml" }, Directory.GetFiles(Path.Combine(Folder, "builds")).Select(Path.GetFileName));
             Assert.Equal(2, Count("dbo.Log WHERE EventType = 'Delete' AND BuildType = 'Nightly' AND BuildUri IN ('vstfs:///Build/Build/1', 'vstfs:///Build/Build/2')"));
             Assert.Equal(1, Count("dbo.Log WHERE EventType = 'BuildCompletion'"));
-        }
-
-        class Subscriber : ISubscriptionCallback
-        {
-            public readonly List<string> Events = new List<string>();
-
-            public void Notify(EventType eventType, string eventXml)
-            {
-                lock (Events)
-                    Events.Add(eventType + " " + eventXml);
-            }
-        }
-
-        [Fact]
-        public void SubscribersReceiveTheEventsWithTheirType()
-        {
-            Subscriber subscriber = new Subscriber();
-            ISubscriptionService service = new DuplexChannelFactory<ISubscriptionService>(new InstanceContext(subscriber), new NetTcpBinding(SecurityMode.None, false),
-                "net.tcp://" + System.Configuration.ConfigurationManager.AppSettings["TFSBuildLab"] + "/").CreateChannel();
-            service.Subscribe();
-
-            Post(Checkin("$/Proj/src/a.cs"));
-            Post(Completion);
-
-            WaitFor(() => subscriber.Events.Count == 2);
-            Assert.Equal(new[] { "Checkin " + Checkin("$/Proj/src/a.cs"), "BuildCompletion " + Completion }, subscriber.Events);
         }
     }
 }

@@ -38,15 +38,15 @@ namespace Calrafen.BuildLab.Tests
             RestrictedPathsPolicy policy = new RestrictedPathsPolicy();
             Assert.True(policy.Edit(new PendingCheckin(true)));
 
-            Ui.WhenShown<RestrictedPathsForm>(form =>
+            using (Ui.WhenShown<RestrictedPathsForm>(form =>
             {
                 DataGridView grid = Ui.Find<DataGridView>(form, "PathsGridView");
                 grid.Rows.Add("/Main/", "Main", "release freeze", false);
                 grid.Rows.Add("\\.sql$", "Database", "ask the DBA", false);
                 grid.Rows.Add("/Locked/", "Locked", "frozen", true);
                 Ui.Click(form, "OK");
-            });
-            Assert.True(policy.Edit(new PendingCheckin(false)));
+            }))
+                Assert.True(policy.Edit(new PendingCheckin(false)));
 
             Assert.Equal(new[]
             {
@@ -57,12 +57,12 @@ namespace Calrafen.BuildLab.Tests
             Assert.Equal(new[] { "$/Proj/Locked/c.cs is included in the restricted path [Locked]. The reason for the restriction is due to: frozen." },
                 PendingCheckin.Evaluate(policy, "$/Proj/Main/a.cs", "$/Proj/Locked/c.cs"));
 
-            Ui.WhenShown<RestrictedPathsForm>(form =>
+            using (Ui.WhenShown<RestrictedPathsForm>(form =>
             {
                 Ui.Find<DataGridView>(form, "PathsGridView").Rows.Clear();
                 Ui.Click(form, "Cancel");
-            });
-            Assert.False(policy.Edit(new PendingCheckin(false)));
+            }))
+                Assert.False(policy.Edit(new PendingCheckin(false)));
             Assert.Single(PendingCheckin.Evaluate(policy, "$/Proj/Main/a.cs"));
         }
     }
@@ -78,17 +78,17 @@ namespace Calrafen.BuildLab.Tests
 
             processed.Clear();
             ManualResetEvent aborted = new ManualResetEvent(false);
-            Ui.WhenShown<ProgressForm>(form =>
+            using (Ui.WhenShown<ProgressForm>(form =>
             {
                 Ui.Click(form, "Abort");
                 aborted.Set();
-            });
-            new ProgressForm("Deleting", new List<string> { "uri1", "uri2", "uri3" }, uri =>
-            {
-                processed.Add(uri);
-                aborted.WaitOne();
-                return uri;
-            }).ShowDialog();
+            }))
+                new ProgressForm("Deleting", new List<string> { "uri1", "uri2", "uri3" }, uri =>
+                {
+                    processed.Add(uri);
+                    aborted.WaitOne();
+                    return uri;
+                }).ShowDialog();
             Assert.Equal(new[] { "uri1" }, processed);
         }
     }

@@ -26,10 +26,13 @@ namespace Calrafen.BuildLab.Tests
             AddBuild(3, "Nightly", BuildStatus.Succeeded, DateTime.Now);
             Assert.Empty(PendingCheckin.Evaluate(policy, "$/Proj/src/a.cs"));
 
+            AddBuildType("Web", "build01", "$/Proj/web");
+            Assert.Empty(PendingCheckin.Evaluate(policy, "$/Proj/web/x.cs"));
+
             Manager.Stop();
             string message = null;
-            Ui.WhenMessageShown(text => message = text);
-            Assert.StartsWith("An exception occured ... ", Assert.Single(PendingCheckin.Evaluate(policy, "$/Proj/src/a.cs")));
+            using (Ui.WhenMessageShown(text => message = text))
+                Assert.StartsWith("An exception occured ... ", Assert.Single(PendingCheckin.Evaluate(policy, "$/Proj/src/a.cs")));
             Assert.StartsWith("Failed to connect to TFSBuildLab service on server 'localhost:9100'.", message);
         }
     }
@@ -53,6 +56,32 @@ namespace Calrafen.BuildLab.Tests
     }
 
     [Collection("Database")]
+    public class ServiceRestrictionAdministrationTests : ServiceTests
+    {
+        [Fact]
+        public void RestrictionsAreInsertedUpdatedAndDeletedByTheirIdThroughTheService()
+        {
+            IRestrictedPathsAdministration admin = Proxy<IRestrictedPathsAdministration>();
+            Func<CheckinRestriction, string> describe = r => string.Join(",", r.Path, r.Name, r.Type, r.Comment, r.BreakOnFirstViolation);
+
+            admin.InsertRestriction(new CheckinRestriction("/Secret/", "Secret", "Deny", "no check-ins", true));
+            CheckinRestriction stored = Assert.Single(admin.GetRestrictions());
+            Assert.Equal("/Secret/,Secret,Deny,no check-ins,True", describe(stored));
+            Assert.True(stored.Identity > 0);
+
+            stored.Comment = "release freeze";
+            stored.BreakOnFirstViolation = false;
+            admin.UpdateRestriction(stored);
+            CheckinRestriction updated = Assert.Single(admin.GetRestrictions());
+            Assert.Equal(stored.Identity, updated.Identity);
+            Assert.Equal("/Secret/,Secret,Deny,release freeze,False", describe(updated));
+
+            admin.DeleteRestriction(updated.Identity);
+            Assert.Empty(admin.GetRestrictions());
+        }
+    }
+
+    [Collection("Database")]
     public class TriggerFormTests : ServiceTests
     {
         [Fact]
@@ -61,7 +90,7 @@ namespace Calrafen.BuildLab.Tests
             ITriggerAdministration triggers = Proxy<ITriggerAdministration>();
             IBuildTypeAdministration buildTypes = Proxy<IBuildTypeAdministration>();
 
-            Ui.WhenShown<TriggerForm>(form =>
+            using (Ui.WhenShown<TriggerForm>(form =>
             {
                 Ui.Find<TextBox>(form, "Data").Text = "/src/";
                 Ui.Click(form, "ToggleMode");
@@ -69,8 +98,8 @@ namespace Calrafen.BuildLab.Tests
                 DataGridView parameters = Ui.Find<DataGridView>(form, "TriggerParameters");
                 parameters.Rows.Cast<DataGridViewRow>().Single(row => (string)row.Cells[0].Value == "Configuration").Cells[2].Value = "Release";
                 Ui.Click(form, "OK");
-            });
-            new TriggerForm(triggers, buildTypes, "Proj", "Nightly").ShowDialog();
+            }))
+                new TriggerForm(triggers, buildTypes, "Proj", "Nightly").ShowDialog();
 
             Trigger stored = Assert.Single(buildTypes.LoadBuildType("Proj", "Nightly").Triggers.Values);
             Assert.Equal(TriggerType.CheckinInclude, stored.Type);
@@ -78,12 +107,12 @@ namespace Calrafen.BuildLab.Tests
             Assert.Equal(new[] { "build02" }, stored.Servers);
             Assert.Equal(new Dictionary<string, string> { { "Configuration", "Release" } }, stored.Parameters);
 
-            Ui.WhenShown<TriggerForm>(form =>
+            using (Ui.WhenShown<TriggerForm>(form =>
             {
                 Ui.Find<TextBox>(form, "Data").Text = "/lib/";
                 Ui.Click(form, "OK");
-            });
-            new TriggerForm(triggers, buildTypes, stored, "Proj", "Nightly").ShowDialog();
+            }))
+                new TriggerForm(triggers, buildTypes, stored, "Proj", "Nightly").ShowDialog();
 
             Trigger edited = Assert.Single(buildTypes.LoadBuildType("Proj", "Nightly").Triggers.Values);
             Assert.Equal("/lib/", edited.Data);
@@ -91,14 +120,14 @@ namespace Calrafen.BuildLab.Tests
 
             triggers.AddTriggerToBuildType("Proj", "Nightly", new Trigger(TriggerType.Schedule, "02:00", new List<string>(), new Dictionary<string, string>()));
             string overview = null;
-            Ui.WhenShown<TriggerForm>(form =>
+            using (Ui.WhenShown<TriggerForm>(form =>
             {
                 Ui.Find<ComboBox>(form, "Type").SelectedItem = TriggerType.Schedule;
-                Ui.WhenMessageShown(text => overview = text);
-                Ui.Click(form, "ScheaduleOverview");
+                using (Ui.WhenMessageShown(text => overview = text))
+                    Ui.Click(form, "ScheaduleOverview");
                 Ui.Click(form, "Cancel");
-            });
-            new TriggerForm(triggers, buildTypes, "Proj", "Nightly").ShowDialog();
+            }))
+                new TriggerForm(triggers, buildTypes, "Proj", "Nightly").ShowDialog();
             Assert.Equal("02:00 running build type Nightly", overview);
         }
     }

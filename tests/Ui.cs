@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 
 // Windows Forms under Mono wants its dialogs one at a time
@@ -9,36 +10,58 @@ namespace Calrafen.BuildLab.Tests
 {
     /// <summary>
     /// Drives the dialogs the code under test opens: once a form of type T is shown, the action
-    /// runs on the UI thread.
+    /// runs on the UI thread. Should the action throw, the form is closed so that the dialog
+    /// returns, and disposing the result, once it has, throws the error.
     /// </summary>
     internal static class Ui
     {
-        public static void WhenShown<T>(Action<T> action, string typeName = null) where T : Form
+        sealed class Watch : IDisposable
         {
-            Timer timer = new Timer();
-            timer.Interval = 50;
-            timer.Tick += delegate
+            public Timer Timer = new Timer();
+            public Exception Error;
+
+            public void Dispose()
+            {
+                Timer.Dispose();
+                if (Error != null)
+                    ExceptionDispatchInfo.Capture(Error).Throw();
+            }
+        }
+
+        public static IDisposable WhenShown<T>(Action<T> action, string typeName = null) where T : Form
+        {
+            Watch watch = new Watch();
+            watch.Timer.Interval = 50;
+            watch.Timer.Tick += delegate
             {
                 foreach (Form form in Application.OpenForms)
                 {
                     if (form is T && form.Visible && (typeName == null || form.GetType().Name == typeName))
                     {
-                        timer.Stop();
-                        timer.Dispose();
-                        action((T)form);
+                        watch.Timer.Stop();
+                        try
+                        {
+                            action((T)form);
+                        }
+                        catch (Exception e)
+                        {
+                            watch.Error = e;
+                            form.Close();
+                        }
                         return;
                     }
                 }
             };
-            timer.Start();
+            watch.Timer.Start();
+            return watch;
         }
 
         /// <summary>
         /// Reads and closes the message box Mono's MessageBox.Show opens next.
         /// </summary>
-        public static void WhenMessageShown(Action<string> read)
+        public static IDisposable WhenMessageShown(Action<string> read)
         {
-            WhenShown<Form>(box =>
+            return WhenShown<Form>(box =>
             {
                 read((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
                 box.Close();

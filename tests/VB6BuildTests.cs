@@ -15,7 +15,7 @@ namespace Calrafen.BuildLab.Tests
         /// <summary>
         /// VB6Build runs stubs/vb6/vb6.sh on a project in a TFS stand-in folder and records the
         /// "CompilingVB6Project" step of a started build. Paths go in Windows form, as on a build
-        /// server (Output ending in two backslashes, see PLAN); MONO_IOMAP=all maps them back.
+        /// server (Output ending in two backslashes, see the README's "Running the build tasks"); MONO_IOMAP=all maps them back.
         /// </summary>
         [Theory]
         [InlineData("Module=Main; Main.bas", true)]

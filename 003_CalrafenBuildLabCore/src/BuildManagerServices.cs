@@ -185,7 +185,7 @@ namespace Calrafen.BuildLab.Core
                     && (latest == null || build.StartTime > latest.StartTime))
                     latest = build;
             }
-            return latest;
+            return latest ?? new TeamBuild(new BuildData());
         }
         #endregion
 

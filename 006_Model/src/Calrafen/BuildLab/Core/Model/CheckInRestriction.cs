@@ -4,8 +4,8 @@ using System.Runtime.Serialization;
 namespace Calrafen.BuildLab.Core.Model
 {
     /// <summary>
-    /// Data contract for a check-in rule; only members marked DataMember are serialized, so
-    /// Identity never crosses the wire and a deserialized instance keeps the default id of -1.
+    /// Data contract for a check-in rule; only members marked DataMember are serialized. The id
+    /// crosses the wire on its field, so a deserialized instance keeps the id it was read with.
     /// </summary>
     [DataContract]
     public class CheckinRestriction
@@ -20,6 +20,7 @@ namespace Calrafen.BuildLab.Core.Model
         /// -1 marks a restriction with no numeric identity; the five-argument constructor leaves it
         /// at this value.
         /// </summary>
+        [DataMember(Name = "Identity")]
         private int _id = -1;
 
         public CheckinRestriction(string path, string name, string type, string comment, bool breakOnFirst) 
@@ -43,8 +44,8 @@ namespace Calrafen.BuildLab.Core.Model
         
 
         /// <summary>
-        /// Read-only and not a DataMember, so the id can only be set through the six-argument
-        /// constructor.
+        /// Read-only; the id is set through the six-argument constructor, or carried over the wire
+        /// by the _id field.
         /// </summary>
         public int Identity
         {

@@ -8,8 +8,8 @@ namespace System.Data.SqlClient
 {
 	/// <summary>
 	/// A connection to the server named in a SQL Server connection string: Data Source=host[,port];
-	/// Initial Catalog=database; Integrated Security=SSPI (the OS user's role of the same name) or
-	/// User ID and Password. Database "master" is PostgreSQL's "postgres".
+	/// Initial Catalog=database; Integrated Security=SSPI (the OS user's role of the same name).
+	/// Database "master" is PostgreSQL's "postgres".
 	/// </summary>
 	public sealed class SqlConnection : IDisposable
 	{
@@ -32,16 +32,8 @@ namespace System.Data.SqlClient
 			// its threads, and a connection enlisted in it would never commit.
 			pg.Enlist = false;
 
-			string integrated = Value(given, "Integrated Security", "false").Trim().ToLowerInvariant();
-			if (integrated == "sspi" || integrated == "true" || integrated == "yes")
-			{
-				pg.Username = Environment.UserName;
-			}
-			else
-			{
-				pg.Username = Value(given, "User ID", null);
-				pg.Password = Value(given, "Password", null);
-			}
+			// Every connection string uses Integrated Security: the OS user's role.
+			pg.Username = Environment.UserName;
 			_connection = new NpgsqlConnection(pg.ConnectionString);
 		}
 

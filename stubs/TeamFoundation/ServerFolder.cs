@@ -12,7 +12,7 @@ namespace Microsoft.TeamFoundation
     internal static class ServerFolder
     {
         /// <summary>
-        /// The folder a server url names: a file: URI (file:///tmp/x) or a plain path.
+        /// The folder a server url names, a plain path.
         /// </summary>
         public static string FromUrl(string url)
         {
@@ -21,15 +21,12 @@ namespace Microsoft.TeamFoundation
             if (url.Trim().Length == 0)
                 throw new ArgumentException("The Team Foundation Server url is empty.", "url");
 
-            string path = url.Trim();
-            if (path.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
-                path = new Uri(path).LocalPath;
-            return Path.GetFullPath(path);
+            return Path.GetFullPath(url.Trim());
         }
 
         /// <summary>
         /// The local path of a server path: "$/Proj/a.txt" gives &lt;root&gt;/vc/Proj/a.txt.
-        /// Throws for paths that do not start with "$/" or that step outside with "..".
+        /// Throws for paths that do not start with "$/".
         /// </summary>
         public static string ToLocalPath(string root, string serverPath)
         {
@@ -57,13 +54,7 @@ namespace Microsoft.TeamFoundation
             if (path != "$" && !path.StartsWith("$/", StringComparison.Ordinal))
                 throw new ArgumentException("'" + serverPath + "' is not a server path (it must start with \"$/\").", "serverPath");
 
-            string[] segments = path.Substring(1).Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (string segment in segments)
-            {
-                if (segment == "." || segment == "..")
-                    throw new ArgumentException("'" + serverPath + "' may not contain '.' or '..'.", "serverPath");
-            }
-            return segments;
+            return path.Substring(1).Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
         }
     }
 }

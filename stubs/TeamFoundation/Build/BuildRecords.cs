@@ -107,38 +107,10 @@ namespace Microsoft.TeamFoundation.Build.Proxy
 
             List<int> numbers = Numbers(root);
             int number = numbers.Count == 0 ? 1 : numbers[numbers.Count - 1] + 1;
-            while (true)
-            {
-                string file = Path.Combine(folder, number.ToString(CultureInfo.InvariantCulture) + ".xml");
-                data.BuildUri = UriPrefix + number.ToString(CultureInfo.InvariantCulture);
-                data.BuildNumber = data.BuildType + "_" + data.StartTime.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "." + number.ToString(CultureInfo.InvariantCulture);
-
-                string temporary = WriteTemporary(folder, data);
-                try
-                {
-                    // Another process may have taken the number in the meantime: then the move
-                    // fails and the next number is tried.
-                    if (!File.Exists(file))
-                    {
-                        try
-                        {
-                            File.Move(temporary, file);
-                            return number;
-                        }
-                        catch (IOException)
-                        {
-                            if (!File.Exists(file))
-                                throw;
-                        }
-                    }
-                }
-                finally
-                {
-                    if (File.Exists(temporary))
-                        File.Delete(temporary);
-                }
-                number++;
-            }
+            data.BuildUri = UriPrefix + number.ToString(CultureInfo.InvariantCulture);
+            data.BuildNumber = data.BuildType + "_" + data.StartTime.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "." + number.ToString(CultureInfo.InvariantCulture);
+            File.Move(WriteTemporary(folder, data), Path.Combine(folder, number.ToString(CultureInfo.InvariantCulture) + ".xml"));
+            return number;
         }
 
         private static string WriteTemporary(string folder, BuildData data)

@@ -7,8 +7,8 @@ using Microsoft.TeamFoundation.VersionControl.Client;
 namespace Microsoft.TeamFoundation.Client
 {
     /// <summary>
-    /// A connection to the server. The url names the local folder that holds the server's state,
-    /// either as a plain path or as a file: URI (file:///tmp/x).
+    /// A connection to the server. The url is the path of the local folder that holds the
+    /// server's state.
     /// </summary>
     public class TeamFoundationServer
     {

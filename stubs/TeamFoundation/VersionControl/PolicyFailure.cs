@@ -8,22 +8,15 @@ namespace Microsoft.TeamFoundation.VersionControl.Client
     public class PolicyFailure
     {
         private string _message;
-        private IPolicyEvaluation _policy;
 
         public PolicyFailure(string message, IPolicyEvaluation policy)
         {
             _message = message;
-            _policy = policy;
         }
 
         public string Message
         {
             get { return _message; }
-        }
-
-        public IPolicyEvaluation Policy
-        {
-            get { return _policy; }
         }
     }
 }

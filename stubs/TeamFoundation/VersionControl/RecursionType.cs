@@ -3,13 +3,10 @@
 namespace Microsoft.TeamFoundation.VersionControl.Client
 {
     /// <summary>
-    /// How far GetItems goes below the path: None the item only, OneLevel its direct children
-    /// too, Full all its descendants too.
+    /// How far GetItems goes below the path: OneLevel, the folder's direct children too.
     /// </summary>
     public enum RecursionType
     {
-        None,
-        OneLevel,
-        Full
+        OneLevel
     }
 }

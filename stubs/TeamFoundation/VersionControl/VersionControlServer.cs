@@ -19,9 +19,8 @@ namespace Microsoft.TeamFoundation.VersionControl.Client
         }
 
         /// <summary>
-        /// The item at path (file or folder) with, for OneLevel, its direct children or, for
-        /// Full, all its descendants; sorted by ServerItem. A path that does not exist gives no
-        /// items.
+        /// The folder at path with its direct children (the one recursion, OneLevel, that
+        /// callers ask), sorted by ServerItem. A path that is no folder gives no items.
         /// </summary>
         public ItemSet GetItems(string path, RecursionType recursion)
         {
@@ -29,15 +28,14 @@ namespace Microsoft.TeamFoundation.VersionControl.Client
             string localPath = ServerFolder.ToLocalPath(_root, path);
             List<Item> items = new List<Item>();
 
-            if (File.Exists(localPath))
-            {
-                items.Add(NewItem(serverItem, ItemType.File));
-            }
-            else if (Directory.Exists(localPath))
+            if (Directory.Exists(localPath))
             {
                 items.Add(NewItem(serverItem, ItemType.Folder));
-                if (recursion != RecursionType.None)
-                    AddChildren(items, serverItem, localPath, recursion == RecursionType.Full);
+                string prefix = serverItem.EndsWith("/", StringComparison.Ordinal) ? serverItem : serverItem + "/";
+                foreach (string directory in Directory.GetDirectories(localPath))
+                    items.Add(NewItem(prefix + Path.GetFileName(directory), ItemType.Folder));
+                foreach (string file in Directory.GetFiles(localPath))
+                    items.Add(NewItem(prefix + Path.GetFileName(file), ItemType.File));
             }
 
             items.Sort(delegate(Item a, Item b) { return string.CompareOrdinal(a.ServerItem, b.ServerItem); });
@@ -58,20 +56,6 @@ namespace Microsoft.TeamFoundation.VersionControl.Client
             if (!string.IsNullOrEmpty(folder))
                 Directory.CreateDirectory(folder);
             File.Copy(localPath, localFileName, true);
-        }
-
-        private static void AddChildren(List<Item> items, string serverFolder, string localFolder, bool full)
-        {
-            string prefix = serverFolder.EndsWith("/", StringComparison.Ordinal) ? serverFolder : serverFolder + "/";
-            foreach (string directory in Directory.GetDirectories(localFolder))
-            {
-                string serverItem = prefix + Path.GetFileName(directory);
-                items.Add(NewItem(serverItem, ItemType.Folder));
-                if (full)
-                    AddChildren(items, serverItem, directory, true);
-            }
-            foreach (string file in Directory.GetFiles(localFolder))
-                items.Add(NewItem(prefix + Path.GetFileName(file), ItemType.File));
         }
 
         private static Item NewItem(string serverItem, ItemType itemType)

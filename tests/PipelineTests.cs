@@ -57,6 +57,7 @@ namespace Calrafen.BuildLab.Tests
             LoadOverriddenProperty task = new LoadOverriddenProperty { BuildUri = StartedUri(), PropertyToLoad = "Configuration" };
             Assert.True(task.Execute());
             Assert.Equal("Release", task.Value);
+            System.Threading.Thread.Sleep(300); // as PendingCheckin.Evaluate does
             task = new LoadOverriddenProperty { BuildUri = StartedUri(), PropertyToLoad = "Platform" };
             Assert.False(task.Execute());
             Assert.Equal("", task.Value);

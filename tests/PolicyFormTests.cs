@@ -23,10 +23,17 @@ namespace Calrafen.BuildLab.Tests
         public PendingChange[] CheckedPendingChanges { get { return _changes; } }
         public bool IsNew { get { return _isNew; } }
 
+        /// <summary>
+        /// Evaluates the policy, then gives the service time to close the sessions the policy
+        /// opened: Mono's net.tcp listener can lose a connection that arrives while it is still
+        /// closing the previous ones, and the client then waits for ever.
+        /// </summary>
         public static string[] Evaluate(IPolicyEvaluation policy, params string[] serverItems)
         {
             policy.Initialize(new PendingCheckin(false, serverItems));
-            return System.Array.ConvertAll(policy.Evaluate(), failure => failure.Message);
+            string[] messages = System.Array.ConvertAll(policy.Evaluate(), failure => failure.Message);
+            Thread.Sleep(300);
+            return messages;
         }
     }
 

@@ -71,10 +71,14 @@ namespace Calrafen.BuildLab.Core
 
         public void Pause()
         {
-            if (_timer != null)
+            // Waits for a tick in progress, so that no build starts once paused or stopped
+            lock (_pollLock)
             {
-                _timer.Dispose();
-                _timer = null;
+                if (_timer != null)
+                {
+                    _timer.Dispose();
+                    _timer = null;
+                }
             }
         }
 
@@ -108,6 +112,10 @@ namespace Calrafen.BuildLab.Core
 
             try
             {
+                // A tick queued before a pause
+                if (_timer == null)
+                    return;
+
                 try
                 {
                     QueueScheduledBuilds();

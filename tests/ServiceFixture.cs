@@ -20,6 +20,15 @@ namespace Calrafen.BuildLab.Tests
         protected static readonly string Folder = Path.GetFullPath(ConfigurationManager.AppSettings["TeamFoundationServer"]);
         protected readonly BuildManager Manager = new BuildManager();
 
+        static ServiceTests()
+        {
+            // Mono's WCF listeners keep thread-pool threads blocked while they wait; with the pool
+            // at its minimum, a net.tcp accept and the callback that hands it the connection both
+            // wait for new threads, then run together and can miss each other, and the client
+            // waits for ever.
+            ThreadPool.SetMinThreads(32, 32);
+        }
+
         protected ServiceTests()
         {
             if (Directory.Exists(Folder))

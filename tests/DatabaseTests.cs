@@ -158,6 +158,9 @@ namespace Calrafen.BuildLab.Tests
 			trigger.Parameters = new Dictionary<string, string>();
 			_repository.UpdateTrigger(trigger);
 			Assert.Equal("Succeeded,Released,Days,10 CheckinExclude,$/TP/docs,b3,", Describe(_repository.GetTeamProject(_project).BuildTypes["Nightly"]));
+			policy.RetentionQuantity = null;
+			_repository.UpdateRetentionPolicy(policy);
+			Assert.Equal("Succeeded,Released,Days, CheckinExclude,$/TP/docs,b3,", Describe(_repository.GetTeamProject(_project).BuildTypes["Nightly"]));
 
 			_repository.DeleteRetentionPolicy(policy.ID);
 			_repository.DeleteTrigger(trigger.ID);

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization;
 using Calrafen.BuildLab.Core.Model;
 using Microsoft.TeamFoundation.Build.Proxy;
 using Xunit;
@@ -41,13 +43,16 @@ namespace Calrafen.BuildLab.Tests
         }
 
         [Fact]
-        public void IncludeMatchFiresUnlessExcludesCoverEveryFile()
+        public void FiresWhenAFileMatchesAnIncludeAndNoExclude()
         {
             BuildType buildType = WithTriggers(Make(1, TriggerType.CheckinInclude, "^\\$/Proj/src/"), Make(2, TriggerType.CheckinExclude, "\\.txt$"), Make(3, TriggerType.Schedule, "02:00"));
 
             Assert.True(buildType.HasMatchingTrigger(Changes(1, "$/Proj/src/a.cs", "$/Proj/src/b.txt")));
             Assert.False(buildType.HasMatchingTrigger(Changes(2, "$/Proj/src/b.txt")));
             Assert.False(buildType.HasMatchingTrigger(Changes(3, "$/Other/src/a.cs")));
+            Assert.False(buildType.HasMatchingTrigger(Changes(4, "$/Proj/src/b.txt", "$/Other/src/a.cs")));
+            Assert.True(WithTriggers(Make(1, TriggerType.CheckinInclude, "^\\$/Proj/src/"), Make(2, TriggerType.CheckinExclude, "\\.txt$"), Make(3, TriggerType.CheckinExclude, "/b\\."))
+                .HasMatchingTrigger(Changes(5, "$/Proj/src/b.txt", "$/Proj/src/a.cs")));
         }
 
         [Fact]
@@ -153,18 +158,48 @@ namespace Calrafen.BuildLab.Tests
         public void ByDaysDeletesBuildsOlderThanTheQuantityAndGoesOnAfterAFailure()
         {
             DateTime now = DateTime.Now;
-            Enforce(RetentionPolicyType.Days, 3, new List<TeamBuild> { Build(1, now.AddDays(-10)), Build(2, now.AddDays(-5)), Build(3, now.AddDays(-1)) },
+            Enforce(RetentionPolicyType.Days, 3, new List<TeamBuild> { Build(1, now.AddDays(-10)), Build(2, now.AddDays(-5)), Build(3, now.AddDays(-1)), Build(4, now.AddDays(-7)) },
                 (string uri, out string failureMessage) =>
                 {
                     if (uri.EndsWith("/1"))
                         throw new InvalidOperationException("drop share offline");
+                    if (uri.EndsWith("/4"))
+                    {
+                        failureMessage = "build locked";
+                        return false;
+                    }
                     return Delete(uri, out failureMessage);
                 });
 
             Assert.Equal(new[] { "vstfs:///Build/Build/2" }, _deleted);
-            Assert.Equal(2, _log.Count);
+            Assert.Equal(3, _log.Count);
             Assert.StartsWith("Delete Proj Nightly vstfs:///Build/Build/1 EnforceNumberOfDaysPolicy failed due to: System.InvalidOperationException: drop share offline", _log[0]);
-            Assert.Equal("Delete Proj Nightly vstfs:///Build/Build/2 ", _log[1]);
+            Assert.Equal("Delete Proj Nightly vstfs:///Build/Build/4 EnforceNumberOfDaysPolicy failed due to: build locked", _log[1]);
+            Assert.Equal("Delete Proj Nightly vstfs:///Build/Build/2 ", _log[2]);
+        }
+
+        [Fact]
+        public void ByBuildsKeepsTheNewestAmongBuildsOfTheSameFinishTimeAndLogsAFailedDelete()
+        {
+            DateTime finished = DateTime.Now.AddDays(-1);
+            Enforce(RetentionPolicyType.Builds, 1, new List<TeamBuild> { Build(1, finished), Build(2, finished), Build(3, finished), Build(4, DateTime.Now) },
+                (string uri, out string failureMessage) =>
+                {
+                    if (uri.EndsWith("/2"))
+                    {
+                        failureMessage = "build locked";
+                        return false;
+                    }
+                    return Delete(uri, out failureMessage);
+                });
+
+            Assert.Equal(new[] { "vstfs:///Build/Build/1", "vstfs:///Build/Build/3" }, _deleted);
+            Assert.Equal(new[]
+            {
+                "Delete Proj Nightly vstfs:///Build/Build/1 ",
+                "Delete Proj Nightly vstfs:///Build/Build/2 EnforceNumberOfBuildsPolicy failed due to: build locked",
+                "Delete Proj Nightly vstfs:///Build/Build/3 "
+            }, _log);
         }
     }
 
@@ -182,6 +217,20 @@ namespace Calrafen.BuildLab.Tests
 
             data.BuildQuality = "uat passed";
             Assert.Equal(BuildQuality.Any, new TeamBuild(data).Quality);
+        }
+
+        [Fact]
+        public void DropLocationIsReadAfterDataContractDeserialization()
+        {
+            BuildData data = new BuildData();
+            data.DropLocation = "/drops/Nightly_1";
+            DataContractSerializer serializer = new DataContractSerializer(typeof(TeamBuild));
+            using (MemoryStream stream = new MemoryStream())
+            {
+                serializer.WriteObject(stream, new TeamBuild(data));
+                stream.Position = 0;
+                Assert.Equal("/drops/Nightly_1", ((TeamBuild)serializer.ReadObject(stream)).DropLocation);
+            }
         }
     }
 }

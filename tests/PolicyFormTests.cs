@@ -43,8 +43,6 @@ namespace Calrafen.BuildLab.Tests
         public void EditTakesTheRowsOfTheDialogAndEvaluateFailsMatchingChanges()
         {
             RestrictedPathsPolicy policy = new RestrictedPathsPolicy();
-            Assert.True(policy.Edit(new PendingCheckin(true)));
-
             using (Ui.WhenShown<RestrictedPathsForm>(form =>
             {
                 DataGridView grid = Ui.Find<DataGridView>(form, "PathsGridView");
@@ -53,7 +51,7 @@ namespace Calrafen.BuildLab.Tests
                 grid.Rows.Add("/Locked/", "Locked", "frozen", true);
                 Ui.Click(form, "OK");
             }))
-                Assert.True(policy.Edit(new PendingCheckin(false)));
+                Assert.True(policy.Edit(new PendingCheckin(true)));
 
             Assert.Equal(new[]
             {
@@ -77,7 +75,7 @@ namespace Calrafen.BuildLab.Tests
     public class ProgressFormTests
     {
         [Fact]
-        public void RunsTheFunctionForEachBuildUntilAborted()
+        public void RunsTheFunctionForEachBuildUntilAbortedAndStaysUntilTheRunningOneEnds()
         {
             List<string> processed = new List<string>();
             new ProgressForm("Deleting", new List<string> { "uri1", "uri2", "uri3" }, uri => { processed.Add(uri); return uri; }).ShowDialog();
@@ -92,8 +90,9 @@ namespace Calrafen.BuildLab.Tests
             }))
                 new ProgressForm("Deleting", new List<string> { "uri1", "uri2", "uri3" }, uri =>
                 {
-                    processed.Add(uri);
                     aborted.WaitOne();
+                    Thread.Sleep(200);
+                    processed.Add(uri);
                     return uri;
                 }).ShowDialog();
             Assert.Equal(new[] { "uri1" }, processed);

@@ -128,7 +128,7 @@ namespace Calrafen.BuildLab.Tests
                 Ui.Click(form, "Cancel");
             }))
                 new TriggerForm(triggers, buildTypes, "Proj", "Nightly").ShowDialog();
-            Assert.Equal("02:00 running build type Nightly", overview);
+            Assert.Equal("02:00 running build type Nightly" + Environment.NewLine, overview);
         }
     }
 

@@ -41,7 +41,7 @@ namespace Calrafen.BuildLab.AdminClient
             // 
             // Abort
             // 
-            this.Abort.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.Abort.DialogResult = System.Windows.Forms.DialogResult.None;
             this.Abort.Location = new System.Drawing.Point(287, 55);
             this.Abort.Name = "Abort";
             this.Abort.Size = new System.Drawing.Size(75, 23);

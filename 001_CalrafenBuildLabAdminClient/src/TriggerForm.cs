@@ -330,7 +330,7 @@ namespace Calrafen.BuildLab.AdminClient
                 {
                     if (trigger.Type == TriggerType.Schedule)
                     {
-                        str += trigger.Data+" running build type "+buildType.Name;
+                        str += trigger.Data+" running build type "+buildType.Name+Environment.NewLine;
                     }
                 }
             }

@@ -54,8 +54,8 @@ namespace Calrafen.BuildLab.BuildTasks
                 {
                     CreateAdminProxy();
 
-                    // CreateAdminProxy swallows its own errors and leaves the proxy null, so a
-                    // missing setting or bad host simply yields no properties.
+                    // CreateAdminProxy logs its own errors and leaves the proxy null, so a
+                    // missing setting or bad host yields no properties.
                     if (_buildRepositoryProxy != null)
                     {
                         _properties = _buildRepositoryProxy.GetOverriddenParameters(BuildUri);
@@ -106,8 +106,9 @@ namespace Calrafen.BuildLab.BuildTasks
                 ChannelFactory<IBuildRepositoryManagement> factory = new ChannelFactory<IBuildRepositoryManagement>(binding, url);
                 _buildRepositoryProxy = factory.CreateChannel();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Log.LogErrorFromException(e);
                 return false;
             }
 

@@ -102,13 +102,12 @@ namespace Calrafen.BuildLab.BuildTasks
         }
 
         /// <summary>
-        /// Takes the file name up to and including ".vbp" after the last backslash, e.g.
-        /// "C:\src\App.vbp" gives "App.vbp". The match is case-sensitive, so a path without
-        /// lowercase ".vbp" makes IndexOf return -1 and LastIndexOf throw.
+        /// Takes the file name up to and including ".vbp" (in any case) after the last backslash,
+        /// e.g. "C:\src\App.vbp" gives "App.vbp".
         /// </summary>
         private string ExtractProjectFileName(string projectFilePath)
         {
-            int vbpIndex = projectFilePath.IndexOf(".vbp");
+            int vbpIndex = projectFilePath.IndexOf(".vbp", StringComparison.OrdinalIgnoreCase);
             int lastSlashIndex = projectFilePath.LastIndexOf("\\", vbpIndex);
             return projectFilePath.Substring(lastSlashIndex + 1, (vbpIndex + 4) - (lastSlashIndex + 1));
         }       
@@ -157,6 +156,9 @@ namespace Calrafen.BuildLab.BuildTasks
                 case 0:
 
                     p.Kill();
+                    // Waits for the killed process so the output readers are done before the
+                    // queues are read.
+                    p.WaitForExit();
                     break;
 
                 case 1:
@@ -206,7 +208,7 @@ namespace Calrafen.BuildLab.BuildTasks
                 destinationPath = PadWithQuotes(AddTrailingSlash(Output));
                 // Log name follows the project name, e.g. "App.vbp" becomes "App.log" in the
                 // output folder.
-                log = projectFileName.Replace(".vbp", ".log");
+                log = projectFileName.Substring(0, projectFileName.Length - 4) + ".log";
                 logPath = AddTrailingSlash(Output) + log;
 
                 string buildStepName = "CompilingVB6Project";
@@ -251,9 +253,9 @@ namespace Calrafen.BuildLab.BuildTasks
 
                 HandleNotifications(process);
 
-                // Reads the compiler's /out log. If the log is missing, the exception is caught
-                // below and the step is left without a status update.
-                compilerLog = File.ReadAllText(logPath);
+                // Reads the compiler's /out log. A missing log, as when the compiler was killed,
+                // reads as empty and fails the step.
+                compilerLog = File.Exists(logPath) ? File.ReadAllText(logPath) : "";
 
                 // Success is decided by the log's last line as well as the exit code; an exit code
                 // of 0 with any other ending still counts as failure.
@@ -291,7 +293,7 @@ namespace Calrafen.BuildLab.BuildTasks
             {
                 // The log is deleted even on failure, because its text has already been copied
                 // into the MSBuild log.
-                if (!string.IsNullOrEmpty(logPath))
+                if (!string.IsNullOrEmpty(logPath) && File.Exists(logPath))
                 {
                     File.Delete(logPath);
                 }

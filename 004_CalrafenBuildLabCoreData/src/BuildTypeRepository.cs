@@ -275,9 +275,9 @@ namespace Calrafen.BuildLab.Core.Data
 					cmd.Parameters["@BuildStatus"].Value = policy.BuildStatus;
 					cmd.Parameters["@BuildQuality"].Value = policy.BuildQuality;
 					cmd.Parameters["@PolicyType"].Value = policy.Type;
-					// RetentionQuantity is sent as the value for an Int parameter. The load method
-					// reads a NULL quantity back as null.
-					cmd.Parameters["@Quantity"].Value = policy.RetentionQuantity;
+					// A null RetentionQuantity, as the load method reads a NULL quantity back, is sent
+					// as DBNull: a null value would leave the parameter out of the call.
+					cmd.Parameters["@Quantity"].Value = (object)policy.RetentionQuantity ?? DBNull.Value;
 					
 					cmd.CommandType = CommandType.StoredProcedure;
 					cmd.ExecuteNonQuery();

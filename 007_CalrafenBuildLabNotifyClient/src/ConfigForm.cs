@@ -61,11 +61,13 @@ namespace Calrafen.BuildLab.NotifyClient
 
     private void AddNotification_Click(object sender, EventArgs e)
     {
-      AddNotification addNotificationForm = new AddNotification(_projects);
-      if (addNotificationForm.ShowDialog() == DialogResult.OK)
+      using (AddNotification addNotificationForm = new AddNotification(_projects))
       {
-        Program.RegisteredNotifications.Add(addNotificationForm.CreatedNotification);
-        RefreshNotifications();
+        if (addNotificationForm.ShowDialog() == DialogResult.OK)
+        {
+          Program.RegisteredNotifications.Add(addNotificationForm.CreatedNotification);
+          RefreshNotifications();
+        }
       }
     }
 

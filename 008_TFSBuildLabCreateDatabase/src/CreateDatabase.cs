@@ -68,8 +68,9 @@ namespace TFSBuildLab.CreateDatabase
             // caught below.
             Stream resStream = Assembly.GetExecutingAssembly().GetManifestResourceStream(Assembly.GetExecutingAssembly().GetName().Name + "." + name);
             // Without a byte order mark, the scripts are read as UTF-16.
-            StreamReader reader = new StreamReader(resStream, System.Text.Encoding.Unicode);
-            return reader.ReadToEnd();
+            using (StreamReader reader = new StreamReader(resStream, System.Text.Encoding.Unicode)) {
+                return reader.ReadToEnd();
+            }
         }
 
         private static string QuoteIdentifier(string value) {

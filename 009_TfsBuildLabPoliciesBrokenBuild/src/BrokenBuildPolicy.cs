@@ -98,9 +98,9 @@ namespace TfsBuildLab.Policies.BrokenBuild
                     {
                         foreach (var mappedPath in buildType.WorkspaceMapping.MappedPaths)
                         {
-                            // Substring match, not prefix: a server path containing the mapped
-                            // path anywhere counts as covered by that build type.
-                            if (pendingChange.ServerItem.Contains(mappedPath))
+                            // A server path in the mapped folder, in any case, is covered by that
+                            // build type.
+                            if ((pendingChange.ServerItem + "/").StartsWith(mappedPath.TrimEnd('/') + "/", StringComparison.OrdinalIgnoreCase))
                             { 
                                 // Queried once per matching mapped path, so one change covered by
                                 // several mappings of the same build type produces one failure per

@@ -25,8 +25,8 @@ namespace Calrafen.BuildLab.Service
 		}
 
 		/// <summary>
-		/// The exception is swallowed, so OnStart returns and the service manager reports the
-		/// service as running even if the engine failed.
+		/// The exception is logged and thrown again, so the service manager reports that the
+		/// service failed to start.
 		/// </summary>
 		protected override void OnStart(string[] args)
 		{
@@ -38,6 +38,7 @@ namespace Calrafen.BuildLab.Service
 			catch (Exception ex)
 			{
 				WriteToEventLog("TFSBuildLab service failed to start", ex);
+				throw;
 			}
 		}
 

@@ -63,6 +63,11 @@ namespace System.Data.SqlClient
 				StringBuilder call = new StringBuilder("SELECT * FROM ").Append(_text).Append('(');
 				for (int i = 0; i < _parameters.Items.Count; i++)
 				{
+					// SQL Server's client leaves a parameter whose value is null out of the call.
+					if (_parameters.Items[i].Value == null)
+					{
+						throw SqlException.NotSupplied(_text, _parameters.Items[i].ParameterName);
+					}
 					call.Append(i == 0 ? "@p" : ", @p").Append(i);
 					command.Parameters.Add(_parameters.Items[i].ToNpgsql("p" + i));
 				}

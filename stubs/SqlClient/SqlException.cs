@@ -43,6 +43,14 @@ namespace System.Data.SqlClient
 		}
 
 		/// <summary>
+		/// SQL Server's error 201: a stored procedure called without one of its parameters.
+		/// </summary>
+		internal static SqlException NotSupplied(string procedure, string parameterName)
+		{
+			return new SqlException("Procedure or function '" + procedure + "' expects parameter '" + parameterName + "', which was not supplied.", 201, null);
+		}
+
+		/// <summary>
 		/// Runs an Npgsql call, turning its errors into SqlException.
 		/// </summary>
 		internal static T Run<T>(Func<T> call)

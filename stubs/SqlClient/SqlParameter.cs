@@ -66,11 +66,11 @@ namespace System.Data.SqlClient
 
 		/// <summary>
 		/// This parameter for Npgsql under the given name: typed from its SqlDbType, strings cut to
-		/// its size as SQL Server's client does, enum values as their names, null as NULL.
+		/// its size as SQL Server's client does, enum values as their names, DBNull as NULL.
 		/// </summary>
 		internal NpgsqlParameter ToNpgsql(string name)
 		{
-			object value = Value ?? DBNull.Value;
+			object value = Value;
 			NpgsqlDbType type;
 			switch (SqlDbType)
 			{

@@ -95,6 +95,8 @@ namespace Calrafen.BuildLab.Core.Model
             //for each changed file...
             foreach (VersionedItem vItem in cs.VersionedItems)
             {
+                bool included = false;
+                bool excluded = false;
                 //for each trigger on this build type...
                 foreach (Trigger t in this.Triggers.Values)
                 {
@@ -106,18 +108,23 @@ namespace Calrafen.BuildLab.Core.Model
                         {
                             if (t.Type == TriggerType.CheckinInclude)
                             {
-                                includeMatches++;
+                                included = true;
                             }
                             else if (t.Type == TriggerType.CheckinExclude)
                             {
-                                excludeMatches++;
+                                excluded = true;
                             }
                         }
                     }
                 }
+                // Counted per file: a file counts as included only when no exclude matches it.
+                if (included && !excluded)
+                    includeMatches++;
+                if (excluded)
+                    excludeMatches++;
             }
 
-            // If it matches a trigger, but also an exclude, and not all the files
+            // If a file matches an include and no exclude, and not all the files are excluded
             if (includeMatches > 0 &&  excludeMatches < cs.VersionedItems.Count)
             {
                 return true;

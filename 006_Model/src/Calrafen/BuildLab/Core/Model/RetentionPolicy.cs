@@ -105,8 +105,9 @@ namespace Calrafen.BuildLab.Core.Model
         public void EnforceRetentionPolicy(List<TeamBuild> builds, DeleteBuildDelegate buildDeleteFunction, WriteLogEntryDelegate writeLogFunction)
         {
             // Create sorted list of documents
-            // Sorted by "FinishTime", oldest first
-            SortedList<DateTime, TeamBuild> result = new SortedList<DateTime, TeamBuild>();
+            // Sorted by "FinishTime", oldest first; the comparer never calls two times equal, so
+            // builds with the same finish time are all kept, in the order they come.
+            SortedList<DateTime, TeamBuild> result = new SortedList<DateTime, TeamBuild>(Comparer<DateTime>.Create((a, b) => a > b ? 1 : -1));
 
             // traverse builds for user defined status and quality
             foreach (TeamBuild build in builds)
@@ -122,8 +123,6 @@ namespace Calrafen.BuildLab.Core.Model
                             // Only add if dir exists for drop locs
                             if (System.IO.Directory.Exists(build.DropLocation))
                             {
-                                // Keyed by FinishTime, so two builds with the same finish time
-                                // make Add throw and stop the whole pass.
                                 result.Add(build.FinishTime, build);
                             }
                         }
@@ -159,8 +158,9 @@ namespace Calrafen.BuildLab.Core.Model
             DateTime timelimit = DateTime.Now;
             string failureMessage = "";
 
-            // While we have builds and the first (oldest) is older than the policy
-            while (result.Count > 0 && result.Keys[0] < timelimit.AddDays(-(double)this.RetentionQuantity))
+            // While we have builds and the first (oldest) is older than the policy; with a null
+            // quantity nothing is deleted, as in EnforceNumberOfBuildsPolicy.
+            while (result.Count > 0 && this.RetentionQuantity.HasValue && result.Keys[0] < timelimit.AddDays(-(double)this.RetentionQuantity))
             {
                 try
                 {
@@ -175,8 +175,10 @@ namespace Calrafen.BuildLab.Core.Model
                     else
                     {
                         // Delete the build
-                        buildDeleteFunction(result.Values[0].BuildUri, out failureMessage);
-						writeLogFunction(EventType.Delete, this.Parent.TeamProjectName, result.Values[0].BuildType, "", result.Values[0].BuildUri, "");
+                        if (buildDeleteFunction(result.Values[0].BuildUri, out failureMessage))
+							writeLogFunction(EventType.Delete, this.Parent.TeamProjectName, result.Values[0].BuildType, "", result.Values[0].BuildUri, "");
+                        else
+							writeLogFunction(EventType.Delete, this.Parent.TeamProjectName, result.Values[0].BuildType, "", result.Values[0].BuildUri, "EnforceNumberOfDaysPolicy failed due to: " + failureMessage);
                     }
                 }
                 catch (Exception e)
@@ -214,8 +216,10 @@ namespace Calrafen.BuildLab.Core.Model
                     else
                     {
                         // Delete the build
-                        buildDeleteFunction(result.Values[0].BuildUri, out failureMessage);
-						writeLogFunction(EventType.Delete, this.Parent.TeamProjectName, result.Values[0].BuildType, "", result.Values[0].BuildUri, "");
+                        if (buildDeleteFunction(result.Values[0].BuildUri, out failureMessage))
+							writeLogFunction(EventType.Delete, this.Parent.TeamProjectName, result.Values[0].BuildType, "", result.Values[0].BuildUri, "");
+                        else
+							writeLogFunction(EventType.Delete, this.Parent.TeamProjectName, result.Values[0].BuildType, "", result.Values[0].BuildUri, "EnforceNumberOfBuildsPolicy failed due to: " + failureMessage);
                     }
                 }
                 catch (Exception e)

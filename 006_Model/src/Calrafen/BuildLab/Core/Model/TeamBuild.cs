@@ -13,8 +13,9 @@ namespace Calrafen.BuildLab.Core.Model
     {
         /// <summary>
         /// Kept so that DropLocation, LastChangedBy, LastChangedOn and LogLocation are read live
-        /// from it; these are not data members and are lost after serialization.
+        /// from it; a data member, so that they are read from it after deserialization too.
         /// </summary>
+        [DataMember]
         private BuildData _buildData;
 
         private string _buildNumber;

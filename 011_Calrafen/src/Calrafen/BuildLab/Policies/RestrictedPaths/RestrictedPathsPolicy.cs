@@ -67,17 +67,12 @@ namespace Calrafen.BuildLab.Policies.RestrictedPaths
 
 		public override bool Edit(IPolicyEditArgs policyEditArgs)
 		{
-			RestrictedPathsForm policyForm = new RestrictedPathsForm();
-			policyForm.Restrictions = this._restrictions;
+			using (RestrictedPathsForm policyForm = new RestrictedPathsForm())
+			{
+				policyForm.Restrictions = this._restrictions;
 
-			if (policyEditArgs.IsNew)
-			{
-				return true;
-			}
-			else
-			{
-				// Only an accepted dialog replaces the list and reports the policy as changed;
-				// Cancel returns false.
+				// A new policy gets the dialog too. Only an accepted dialog replaces the list and
+				// reports the policy as changed; Cancel returns false.
 				if (policyForm.ShowDialog() == DialogResult.OK)
 				{
 					this._restrictions = policyForm.Restrictions;

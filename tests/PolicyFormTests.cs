@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Windows.Forms;
@@ -75,27 +76,31 @@ namespace Calrafen.BuildLab.Tests
     public class ProgressFormTests
     {
         [Fact]
-        public void RunsTheFunctionForEachBuildUntilAbortedAndStaysUntilTheRunningOneEnds()
+        public void RunsTheFunctionForEachBuildUntilAbortedOrClosedAndStaysUntilTheRunningOneEnds()
         {
             List<string> processed = new List<string>();
             new ProgressForm("Deleting", new List<string> { "uri1", "uri2", "uri3" }, uri => { processed.Add(uri); return uri; }).ShowDialog();
             Assert.Equal(new[] { "uri1", "uri2", "uri3" }, processed);
 
-            processed.Clear();
-            ManualResetEvent aborted = new ManualResetEvent(false);
-            using (Ui.WhenShown<ProgressForm>(form =>
+            // Abort and closing the window
+            foreach (Action<ProgressForm> stop in new Action<ProgressForm>[] { form => Ui.Click(form, "Abort"), form => form.Close() })
             {
-                Ui.Click(form, "Abort");
-                aborted.Set();
-            }))
-                new ProgressForm("Deleting", new List<string> { "uri1", "uri2", "uri3" }, uri =>
+                processed.Clear();
+                ManualResetEvent aborted = new ManualResetEvent(false);
+                using (Ui.WhenShown<ProgressForm>(form =>
                 {
-                    aborted.WaitOne();
-                    Thread.Sleep(200);
-                    processed.Add(uri);
-                    return uri;
-                }).ShowDialog();
-            Assert.Equal(new[] { "uri1" }, processed);
+                    stop(form);
+                    aborted.Set();
+                }))
+                    new ProgressForm("Deleting", new List<string> { "uri1", "uri2", "uri3" }, uri =>
+                    {
+                        aborted.WaitOne();
+                        Thread.Sleep(200);
+                        processed.Add(uri);
+                        return uri;
+                    }).ShowDialog();
+                Assert.Equal(new[] { "uri1" }, processed);
+            }
         }
     }
 }

@@ -75,6 +75,7 @@ namespace Calrafen.BuildLab.AdminClient
 
         private void CloseDialog()
         {
+            _workerThread = null;
             Close();
         }
 
@@ -96,6 +97,9 @@ namespace Calrafen.BuildLab.AdminClient
         private void ProgressForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             _isAborting = true;
+            // Closing the window acts like Abort: the worker closes the dialog once the running
+            // build ends.
+            e.Cancel = _workerThread != null;
         }
     }
 }

@@ -174,11 +174,9 @@ namespace Calrafen.BuildLab.Core.Model
                     }
                     else
                     {
-                        // Delete the build
-                        if (buildDeleteFunction(result.Values[0].BuildUri, out failureMessage))
-							writeLogFunction(EventType.Delete, this.Parent.TeamProjectName, result.Values[0].BuildType, "", result.Values[0].BuildUri, "");
-                        else
-							writeLogFunction(EventType.Delete, this.Parent.TeamProjectName, result.Values[0].BuildType, "", result.Values[0].BuildUri, "EnforceNumberOfDaysPolicy failed due to: " + failureMessage);
+                        // Delete the build; a failed delete is logged with its message
+                        bool deleted = buildDeleteFunction(result.Values[0].BuildUri, out failureMessage);
+						writeLogFunction(EventType.Delete, this.Parent.TeamProjectName, result.Values[0].BuildType, "", result.Values[0].BuildUri, deleted ? "" : "EnforceNumberOfDaysPolicy failed due to: " + failureMessage);
                     }
                 }
                 catch (Exception e)
@@ -215,11 +213,9 @@ namespace Calrafen.BuildLab.Core.Model
                     }
                     else
                     {
-                        // Delete the build
-                        if (buildDeleteFunction(result.Values[0].BuildUri, out failureMessage))
-							writeLogFunction(EventType.Delete, this.Parent.TeamProjectName, result.Values[0].BuildType, "", result.Values[0].BuildUri, "");
-                        else
-							writeLogFunction(EventType.Delete, this.Parent.TeamProjectName, result.Values[0].BuildType, "", result.Values[0].BuildUri, "EnforceNumberOfBuildsPolicy failed due to: " + failureMessage);
+                        // Delete the build; a failed delete is logged with its message
+                        bool deleted = buildDeleteFunction(result.Values[0].BuildUri, out failureMessage);
+						writeLogFunction(EventType.Delete, this.Parent.TeamProjectName, result.Values[0].BuildType, "", result.Values[0].BuildUri, deleted ? "" : "EnforceNumberOfBuildsPolicy failed due to: " + failureMessage);
                     }
                 }
                 catch (Exception e)

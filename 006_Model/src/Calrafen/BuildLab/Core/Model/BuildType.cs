@@ -90,7 +90,6 @@ namespace Calrafen.BuildLab.Core.Model
         public bool HasMatchingTrigger(Changeset cs)
         {
             int includeMatches = 0;
-            int excludeMatches = 0;
 
             //for each changed file...
             foreach (VersionedItem vItem in cs.VersionedItems)
@@ -120,12 +119,10 @@ namespace Calrafen.BuildLab.Core.Model
                 // Counted per file: a file counts as included only when no exclude matches it.
                 if (included && !excluded)
                     includeMatches++;
-                if (excluded)
-                    excludeMatches++;
             }
 
-            // If a file matches an include and no exclude, and not all the files are excluded
-            if (includeMatches > 0 &&  excludeMatches < cs.VersionedItems.Count)
+            // If a file matches an include and no exclude
+            if (includeMatches > 0)
             {
                 return true;
             }

@@ -38,13 +38,13 @@ namespace Calrafen.BuildLab.Core.Data
                             // return them in this order and with these types. Any NULL value makes
                             // the typed getters throw, which aborts the whole read.
                             int id = reader.GetInt32(0);
-                            string type = reader.GetString(1);
-                            string message = reader.GetString(2);
-                            string typeExtra = reader.GetString(3);
-                            string path = reader.GetString(4);
-                            bool includeSubpaths = reader.GetBoolean(5);
+                            string path = reader.GetString(1);
+                            string name = reader.GetString(2);
+                            string type = reader.GetString(3);
+                            string comment = reader.GetString(4);
+                            bool breakOnFirstViolation = reader.GetBoolean(5);
 
-                            restrictionList.Add(new CheckinRestriction(id, type, message, typeExtra, path, includeSubpaths));
+                            restrictionList.Add(new CheckinRestriction(id, path, name, type, comment, breakOnFirstViolation));
                         }
                     }
                     

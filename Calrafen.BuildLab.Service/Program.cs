@@ -7,11 +7,11 @@ namespace Calrafen.BuildLab.Service
 
 		static void Main()
 		{
-			ServiceBase[] tosStart;
-			tosStart = new ServiceBase[] { new ServiceMain() };
+			ServiceBase[] servicesToRun;
+			servicesToRun = new ServiceBase[] { new ServiceMain() };
 			// This blocks until the service stops and works only when the service control manager
 			// starts the process.
-			ServiceBase.Run(tosStart);
+			ServiceBase.Run(servicesToRun);
 		}
 	}
 

@@ -12,7 +12,7 @@ namespace Calrafen.BuildLab.Service
 	{
 		private IContainer components;
 		private ServiceProcessInstaller serviceProcessInstaller1;
-		private ServiceInstaller ServiceInstaller1;
+		private ServiceInstaller serviceInstaller1;
 
 		public ProjectInstaller() { InitializeComponent(); }
 
@@ -30,18 +30,18 @@ namespace Calrafen.BuildLab.Service
 		private void InitializeComponent()
 		{
 			this.serviceProcessInstaller1 = new ServiceProcessInstaller();
-			this.ServiceInstaller1 = new ServiceInstaller();
+			this.serviceInstaller1 = new ServiceInstaller();
 
 			this.serviceProcessInstaller1.Account = ServiceAccount.LocalSystem;
 			this.serviceProcessInstaller1.Password = null;
 			this.serviceProcessInstaller1.Username = null;
 
-			this.ServiceInstaller1.Description = "Continous Integration and Build Management for TFS";
-			this.ServiceInstaller1.DisplayName = "TfsBuildLab";
-			this.ServiceInstaller1.ServiceName = "TfsBuildLab";
-			this.ServiceInstaller1.StartType = ServiceStartMode.Automatic;
+			this.serviceInstaller1.Description = "Continous Integration and Build Management for TFS";
+			this.serviceInstaller1.DisplayName = "TfsBuildLab";
+			this.serviceInstaller1.ServiceName = "TfsBuildLab";
+			this.serviceInstaller1.StartType = ServiceStartMode.Automatic;
 
-			this.Installers.AddRange(new Installer[] { this.serviceProcessInstaller1, this.ServiceInstaller1 });
+			this.Installers.AddRange(new Installer[] { this.serviceProcessInstaller1, this.serviceInstaller1 });
 
 		}
 

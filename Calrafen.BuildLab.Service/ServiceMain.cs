@@ -9,7 +9,7 @@ namespace Calrafen.BuildLab.Service
 	public class ServiceMain : ServiceBase
 	{
 
-		BuildManager bm = new BuildManager();
+		BuildManager buildManager = new BuildManager();
 		private IContainer components;
 
 		public ServiceMain() { InitializeComponent(); }
@@ -32,7 +32,7 @@ namespace Calrafen.BuildLab.Service
 		{
 			try
 			{
-				bm.Start();
+				buildManager.Start();
 				WriteToEventLog("TFSBuildLab service started");
 			}
 			catch (Exception ex)
@@ -46,7 +46,7 @@ namespace Calrafen.BuildLab.Service
 		{
 			try
 			{
-				bm.Stop();
+				buildManager.Stop();
 				WriteToEventLog("TFSBuildLab service stopped");
 			}
 			catch (Exception ex)
@@ -60,7 +60,7 @@ namespace Calrafen.BuildLab.Service
 		{
 			try
 			{
-				bm.Pause();
+				buildManager.Pause();
 				WriteToEventLog("TFSBuildLab service paused");
 			}
 			catch (Exception ex)
@@ -73,7 +73,7 @@ namespace Calrafen.BuildLab.Service
 		{
 			try
 			{
-				bm.Resume();
+				buildManager.Resume();
 				WriteToEventLog("TFSBuildLab service resumed");
 			}
 			catch (Exception ex)
@@ -89,7 +89,7 @@ namespace Calrafen.BuildLab.Service
 		{
 			try
 			{
-				bm.Stop();
+				buildManager.Stop();
 				WriteToEventLog("TFSBuildLab service shutdown");
 			}
 			catch (Exception ex)

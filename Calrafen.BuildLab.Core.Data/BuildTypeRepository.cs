@@ -45,7 +45,7 @@ namespace Calrafen.BuildLab.Core.Data
 						int? retentionQuantity;
 						
 						int triggerId;
-						TriggerType triggetType;
+						TriggerType triggerType;
 						string triggerData;
 						string triggerParameters;
 
@@ -114,7 +114,7 @@ namespace Calrafen.BuildLab.Core.Data
 							buildTypeName = reader.GetString(0);
 							triggerId = reader.GetInt32(1);
 
-							triggetType = (TriggerType)System.Enum.Parse(
+							triggerType = (TriggerType)System.Enum.Parse(
 								typeof(TriggerType),
 								reader.GetString(2),
 								true);
@@ -143,7 +143,7 @@ namespace Calrafen.BuildLab.Core.Data
 								trig = new Trigger(
 									buildType,
 									triggerId,
-									triggetType,
+									triggerType,
 									Common.ExtractTriggerPath(triggerData),
 									Common.DeserializeBuildServers(triggerData),
 									Common.DeserializeBuildParams(triggerParameters));

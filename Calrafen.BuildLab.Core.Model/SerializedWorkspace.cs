@@ -8,16 +8,16 @@ using System.Xml.Serialization;
 [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
 [System.Xml.Serialization.XmlRootAttribute(Namespace="", IsNullable=false)]
 public partial class SerializedWorkspace {
-    private InternalMapping[] itemField;
+    private InternalMapping[] mappingsField;
     /// <remarks/>
     [System.Xml.Serialization.XmlArrayItemAttribute("InternalMapping", Form=System.Xml.Schema.XmlSchemaForm.Unqualified, IsNullable=false)]
     [System.Xml.Serialization.XmlArrayAttribute("Mappings", Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
     public InternalMapping[] Mappings {
         get {
-            return this.itemField;
+            return this.mappingsField;
         }
         set {
-            this.itemField = value;
+            this.mappingsField = value;
         }
     }
 }

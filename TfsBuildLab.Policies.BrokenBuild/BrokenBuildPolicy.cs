@@ -139,38 +139,38 @@ namespace TfsBuildLab.Policies.BrokenBuild
 
         private bool CreateAdminProxy()
         {
-            string TFSBuildLabServerName = "";
+            string tfsBuildLabServer = "";
             string baseUri = "";
 
             try
             {
                 // No transport security, and every reader quota raised to the maximum so large
                 // build type lists are not rejected.
-                var transportSchema = new NetTcpBinding(SecurityMode.None, false);
-                transportSchema.ReaderQuotas.MaxArrayLength = int.MaxValue; ;
-                transportSchema.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
-                transportSchema.ReaderQuotas.MaxDepth = int.MaxValue;
-                transportSchema.ReaderQuotas.MaxStringContentLength = int.MaxValue;
-                transportSchema.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
-                transportSchema.MaxReceivedMessageSize = 2147483647;
-                transportSchema.MaxBufferSize = int.MaxValue;
+                var binding = new NetTcpBinding(SecurityMode.None, false);
+                binding.ReaderQuotas.MaxArrayLength = int.MaxValue; ;
+                binding.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
+                binding.ReaderQuotas.MaxDepth = int.MaxValue;
+                binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
+                binding.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
+                binding.MaxReceivedMessageSize = 2147483647;
+                binding.MaxBufferSize = int.MaxValue;
 
                 // Settings are read from the config file beside this assembly, not from the host
                 // process, so the file must be deployed next to it.
                 var config = ConfigurationManager.OpenExeConfiguration(typeof(BrokenBuildPolicy).Assembly.Location);
                 // A missing "TFSBuildLab" entry yields a null setting and throws here; the message
                 // then shows an empty server name.
-                TFSBuildLabServerName = config.AppSettings.Settings["TFSBuildLab"].Value;
+                tfsBuildLabServer = config.AppSettings.Settings["TFSBuildLab"].Value;
 
-                baseUri = string.Format("net.tcp://{0}/", TFSBuildLabServerName);
+                baseUri = string.Format("net.tcp://{0}/", tfsBuildLabServer);
 
-                var channelBuildRepository = new ChannelFactory<IBuildRepositoryManagement>(transportSchema, baseUri);
+                var channelBuildRepository = new ChannelFactory<IBuildRepositoryManagement>(binding, baseUri);
                 _buildRepositoryProxy = channelBuildRepository.CreateChannel();
                 // Opened at once: Mono's service side accepts one session at a time and waits for
                 // each to open, so a channel left unopened would hold up the one used first.
                 ((ICommunicationObject)_buildRepositoryProxy).Open();
 
-                var channelBuildType = new ChannelFactory<IBuildTypeAdministration>(transportSchema, baseUri);
+                var channelBuildType = new ChannelFactory<IBuildTypeAdministration>(binding, baseUri);
                 _buildTypeAdminProxy = channelBuildType.CreateChannel();
                 ((ICommunicationObject)_buildTypeAdminProxy).Open();
 
@@ -179,7 +179,7 @@ namespace TfsBuildLab.Policies.BrokenBuild
             }
             catch (Exception exc)
             {
-                MessageBox.Show(string.Format("Failed to connect to TFSBuildLab service on server '{0}'. Reason: {1}", TFSBuildLabServerName, exc.Message), "Connection failed", MessageBoxButtons.OK);
+                MessageBox.Show(string.Format("Failed to connect to TFSBuildLab service on server '{0}'. Reason: {1}", tfsBuildLabServer, exc.Message), "Connection failed", MessageBoxButtons.OK);
                 return false;
             }
         }

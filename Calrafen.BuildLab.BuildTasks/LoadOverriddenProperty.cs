@@ -95,7 +95,6 @@ namespace Calrafen.BuildLab.BuildTasks
                 binding.ReaderQuotas.MaxDepth = Int32.MaxValue;
                 binding.ReaderQuotas.MaxStringContentLength = Int32.MaxValue;
                 binding.MaxReceivedMessageSize = Int32.MaxValue;
-                binding.ReaderQuotas.MaxBytesPerRead = Int32.MaxValue;
                 binding.MaxBufferSize = Int32.MaxValue;
 
                 // The host name comes from the "TFSBuildLab" appSetting in this assembly's own

@@ -147,12 +147,11 @@ namespace TfsBuildLab.Policies.BrokenBuild
                 // No transport security, and every reader quota raised to the maximum so large
                 // build type lists are not rejected.
                 var binding = new NetTcpBinding(SecurityMode.None, false);
-                binding.ReaderQuotas.MaxArrayLength = int.MaxValue; ;
+                binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
                 binding.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
                 binding.ReaderQuotas.MaxDepth = int.MaxValue;
                 binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
-                binding.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
-                binding.MaxReceivedMessageSize = 2147483647;
+                binding.MaxReceivedMessageSize = int.MaxValue;
                 binding.MaxBufferSize = int.MaxValue;
 
                 // Settings are read from the config file beside this assembly, not from the host

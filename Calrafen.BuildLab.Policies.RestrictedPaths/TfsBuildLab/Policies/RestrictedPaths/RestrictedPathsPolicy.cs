@@ -135,8 +135,7 @@ namespace TfsBuildLab.Policies.RestrictedPaths
                 binding.ReaderQuotas.MaxBytesPerRead = Int32.MaxValue;
                 binding.ReaderQuotas.MaxDepth = Int32.MaxValue;
                 binding.ReaderQuotas.MaxStringContentLength = Int32.MaxValue;
-                binding.ReaderQuotas.MaxBytesPerRead = Int32.MaxValue;
-                binding.MaxReceivedMessageSize = 2147483647;
+                binding.MaxReceivedMessageSize = Int32.MaxValue;
                 binding.MaxBufferSize = Int32.MaxValue;
 
                 // The server address is read from the appSettings key "TFSBuildLab" in the config

@@ -9,7 +9,6 @@ using Microsoft.Build.Utilities;
 using Microsoft.Build.Framework;
 using Microsoft.TeamFoundation.Client;
 using Microsoft.TeamFoundation.Build.Proxy;
-using buildrepository = Calrafen.BuildLab.Core;
 
 namespace Calrafen.BuildLab.BuildTasks
 {

@@ -74,7 +74,6 @@ namespace Calrafen.BuildLab.Core.Data
 						while (rdr.Read())
 						{
 							/* ... and create table entry survice model object and add to collection */
-							int id = rdr.GetInt32(0);
 							// Columns are read by position, so the order of the procedure's result
 							// set must stay in step with these indexes.
 							DateTime timestamp = rdr.GetDateTime(1);
@@ -87,7 +86,6 @@ namespace Calrafen.BuildLab.Core.Data
 							string buildUri = (rdr.IsDBNull(6)) ? "" : rdr.GetString(6);
 							string message = (rdr.IsDBNull(7)) ? "" : rdr.GetString(7);
 
-							// The id read from column 0 is not passed on to the entry.
 							entries.Add(new LogEntry(timestamp, logEventType, logTeamProject, logBuildType, user, buildUri, message));
 						}
 					}

@@ -179,7 +179,7 @@ namespace Calrafen.BuildLab.Core.Data
 					// A null changeset and an empty owner are stored as NULL.
 					if (entry.TriggeringChangesetID != null)
 					{
-						cmd.Parameters["@Changeset"].Value = (int)entry.TriggeringChangesetID;
+						cmd.Parameters["@Changeset"].Value = entry.TriggeringChangesetID;
 					}
 					else
 					{

@@ -186,7 +186,7 @@ namespace Calrafen.BuildLab.AdminClient
             this.Name = "TriggerForm";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "AddTrigger";
-            this.Load += new System.EventHandler(this.AddTrigger_Load);
+            this.Load += new System.EventHandler(this.TriggerForm_Load);
             this.groupBuildServers.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.BuildServers)).EndInit();
             this.groupTriggerParameters.ResumeLayout(false);

@@ -55,7 +55,7 @@ namespace Calrafen.BuildLab.AdminClient
             Text = "Add trigger";
         }
 
-        private void AddTrigger_Load(object sender, EventArgs e)
+        private void TriggerForm_Load(object sender, EventArgs e)
         {
             using (new WaitCursor(this))
             {
